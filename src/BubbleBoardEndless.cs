@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Help;
+using static Help;
 
 /// <summary>
 /// Endless board. Rows spawn above as the field sinks, shots snap to a hex grid, matches and blasts
@@ -47,16 +47,16 @@ public class BubbleBoardEndless : IBubbleBoard
 
 	int bubbleCreatePerFrame = 10;
 
-	int currentLoadState = 0;
+	protected int currentLoadState = 0;
 
 	public float movingDelay = 0f;
 	public float delayMoving = 0f;
-	int _currentRowCount = 0;
+	protected int _currentRowCount = 0;
 	public float reduceY = -0.075f;
 	public MapData MapData;
 	public float movingspeed = 0.05f;
 
-	List<int[]> mapData;
+	protected List<int[]> mapData;
 	private int _bubbleEachRow = 10;
 
 	public int bubbleTypes = 3;
@@ -158,7 +158,7 @@ public class BubbleBoardEndless : IBubbleBoard
 		}
 	}
 
-	public void UpdateWinLose()
+	public virtual void UpdateWinLose()
 	{
 		if (GameManager.currentInstance.CurrentScore >= GameManager.currentInstance.ScoreTargetEndless)
 		{
@@ -200,7 +200,7 @@ public class BubbleBoardEndless : IBubbleBoard
 		this._gameplayController = UnityEngine.Object.FindObjectOfType<GameplayController>();
 	}
 
-	void CreateBubbleRow()
+	protected virtual void CreateBubbleRow()
 	{
 		for (int i = 0; i < this._bubbleEachRow; i++)
 		{
@@ -244,7 +244,7 @@ public class BubbleBoardEndless : IBubbleBoard
 		this._currentRowCount++;
 	}
 
-	void UpdateLoading()
+	protected virtual void UpdateLoading()
 	{
 		int save = this.currentLoadState;
 
@@ -884,7 +884,7 @@ public class BubbleBoardEndless : IBubbleBoard
         }
     }
 
-	Bubble CreateBubbleAt(int x, int y, int color, bool run = false, int arg = 0)
+	protected Bubble CreateBubbleAt(int x, int y, int color, bool run = false, int arg = 0)
 	{
 		GameObject bubbleObject = (GameObject)GameObject.Instantiate(this.BubblePrefabs, this.transform.position, this.BubblePrefabs.transform.rotation);
 		bubbleObject.transform.SetParent(this.transform.GetChild(0).transform, false);
@@ -1057,7 +1057,7 @@ public class BubbleBoardEndless : IBubbleBoard
 
     }
 
-	void UpdateMovingStory()
+	protected virtual void UpdateMovingStory()
 	{
 		// The board stays still while help is shown.
 		if (HelpGame.isHelping == true)

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts scenes with the player's own scene code and drives them through its commands.</summary>
+public abstract class Play
+{
+	protected readonly List<string> Said = new List<string>();
+
+	protected void Start(string scene, string mode = null, int level = 1, params (string key, int value)[] prefs)
+	{
+		GlobalData.VideoCount = GlobalData.LoseCount = GlobalData.RateCount = 0;
+		VGAdsController.isFirstTime = true;
+		CreateButton.StartPointIndex = -1;
+		Vungle.SetAdvertAvailable(false);
+		EngineHost.Output = Said.Add;
+		Program.Start(scene, mode, level, 7, null, false);
+		if (prefs.Length > 0)
+		{
+			foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
+			EngineHost.LoadScene(scene);
+		}
+		Said.Clear();
+	}
+
+	protected static void Do(params string[] commands)
+	{
+		foreach (var c in commands) Program.Execute(c);
+	}
+
+	protected static GameplayController Game => GameplayController.Instance;
+	protected static GameSceneController Scene => GameSceneController.instance;
+	protected static List<Bubble> Board => Game._board.getBubbleList();
+	protected static Bubble Loaded => (Bubble)typeof(GameplayController).GetField("_loadedBubble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+
+	/// <summary>Runs the endless or classic intro until the first bubble is loaded and play is open.</summary>
+	protected static void PlayOpen()
+	{
+		for (int i = 0; i < 40 && !(Game.GameStarted && Game.touchableCol.enabled && Loaded != null); i++) Do("wait 0.5");
+		Assert.NotNull(Loaded);
+	}
+
+	protected static GameObject Find(string name) => EngineHost.SceneObjects.FirstOrDefault(g => g.name == name);
+	protected static bool Shown(string name) => Find(name)?.activeInHierarchy == true;
+	protected static string TextOf(string name) => Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
+	protected static void NoErrors() => Assert.Empty(EngineHost.Errors);
+}
