@@ -283,8 +283,8 @@ public static class Scenes
 		var dogHolder = Obj("DogHolder", world, 1.9f, -3.4f);
 		Add<MovingQueue>(dogHolder);
 		gameplay.DragonPosition = Obj("Dog", dogHolder.transform);
-		Animate<Animator>(gameplay.DragonPosition, "DogNormal",
-			Clip("DogNormal", 1f, (1f, "AnimationDog")), Clip("DogSad", 1f, (1f, "AnimationDog")), Clip("DogOut", 1f));
+		Animate<Animator>(gameplay.DragonPosition, "DogIn",
+			Clip("DogIn", 1f, (1f, "AnimationDog")), Clip("DogNormal", 1f), Clip("DogSad", 1f), Clip("DogOut", 1f));
 		gameplay.DogWin = Obj("DogWin", world, 0, 0, false);
 
 		gameplay.txtBubble = Add<TextMesh>(Obj("BubblesLeft", world, 0.6f, -3.9f));

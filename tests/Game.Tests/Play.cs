@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,9 +42,30 @@ public abstract class Play
 	/// <summary>Runs the endless or classic intro until the first bubble is loaded and play is open.</summary>
 	protected static void PlayOpen()
 	{
-		for (int i = 0; i < 40 && !(Game.GameStarted && Game.touchableCol.enabled && Loaded != null); i++) Do("wait 0.5");
+		for (int i = 0; i < 40 && !(Game._canPower && Loaded != null); i++) Do("wait 0.5");
 		Assert.NotNull(Loaded);
 	}
+
+	protected static Bubble Cell(int x, int y) => Board.FirstOrDefault(b => b._positionX == x && b._positionY == y);
+
+	/// <summary>Test setup: takes bubbles off the board (those keep rejects) and recolours the rest.</summary>
+	protected static void Carve(System.Func<Bubble, bool> keep, System.Func<Bubble, int> colour)
+	{
+		foreach (var b in Board.ToList())
+		{
+			if (keep(b))
+			{
+				b.SetBubbleColor(colour(b));
+				continue;
+			}
+			Game._board.RemoveBubble(b);
+			b.DisconnectBubble(false);
+			Object.Destroy(b.gameObject);
+		}
+	}
+
+	/// <summary>Aims at a world point and shoots (a tap in the aim area).</summary>
+	protected static void ShootAt(Vector3 p) => Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
 
 	protected static GameObject Find(string name) => EngineHost.SceneObjects.FirstOrDefault(g => g.name == name);
 	protected static bool Shown(string name) => Find(name)?.activeInHierarchy == true;
