@@ -34,7 +34,8 @@ public class EndlessTests : Play
 		Assert.Null(Cell(3, 1));
 		Assert.DoesNotContain(hanging, Board);
 		Assert.Equal(3 * 60 + 120, GameManager.currentInstance.CurrentScore);
-		Assert.Contains("sound: fatastic (volume 1)", Said);
+		Assert.True(Heard("fatastic"));
+		Assert.Null(Find("Fantastic(Clone)"));
 		Assert.True(Game.imaSkillOn.fillAmount > 0);
 		NoErrors();
 	}
@@ -105,7 +106,7 @@ public class EndlessRoundTests : Play
 		board.position = new Vector3(board.position.x, Game.AlertLine.transform.position.y + 0.3f, board.position.z);
 		Do("wait 3.5");
 		Assert.False(Game.GameEnded);
-		Assert.Contains("sound: warning (volume 1)", Said);
+		Assert.True(Heard("warning"));
 		Assert.Equal("DogSad", Game.DragonPosition.GetComponent<Animator>().lastPlayed);
 		Do("wait 3");
 		Assert.True(Game.GameEnded);

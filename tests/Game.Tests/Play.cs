@@ -19,6 +19,7 @@ public abstract class Play
 		VGAdsController.isFirstTime = true;
 		CreateButton.StartPointIndex = -1;
 		Vungle.SetAdvertAvailable(false);
+		AudioController.SetGlobalVolume(1f);
 		EngineHost.Output = Said.Add;
 		Program.Start(scene, mode, level, 7, null, false);
 		if (prefs.Length > 0)
@@ -70,5 +71,8 @@ public abstract class Play
 	protected static GameObject Find(string name) => EngineHost.SceneObjects.FirstOrDefault(g => g.name == name);
 	protected static bool Shown(string name) => Find(name)?.activeInHierarchy == true;
 	protected static string TextOf(string name) => Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
+	/// <summary>Whether a sound was played (at least times times) since the scene started.</summary>
+	protected bool Heard(string sound, int times = 1) => Said.Count(s => s.StartsWith("sound: " + sound + " ")) >= times;
+
 	protected static void NoErrors() => Assert.Empty(EngineHost.Errors);
 }
