@@ -82,10 +82,10 @@ public class Help : MonoBehaviour
 				this.HelpSwap.SetActive (false);
 				yield return new WaitForSeconds (0.1f);
 				
-				// In normal mode the swap tip hands straight over to the warning tip. Trans, the
+				// In classic mode the swap tip hands straight over to the warning tip. Trans, the
 				// pause lock, _canPower and pencilCol stay locked until WaitHideWarning restores
 				// them.
-				if (GlobalData.gameMode == GlobalData.GameMode.NORMAL_MODE) {
+				if (GlobalData.gameMode == GlobalData.GameMode.CLASSIC_MODE) {
 						ShowWarning ();
 				} else {
 						this.isHelping = false;

@@ -47,6 +47,13 @@ public abstract class Play
 		Assert.NotNull(Loaded);
 	}
 
+	/// <summary>Runs frames until the condition holds (at most max seconds).</summary>
+	protected static void Until(Func<bool> condition, float max = 20)
+	{
+		for (float t = 0; t < max && !condition(); t += 0.1f) Do("wait 0.1");
+		Assert.True(condition());
+	}
+
 	protected static Bubble Cell(int x, int y) => Board.FirstOrDefault(b => b._positionX == x && b._positionY == y);
 
 	/// <summary>Test setup: takes bubbles off the board (those keep rejects) and recolours the rest.</summary>
