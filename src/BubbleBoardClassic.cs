@@ -1,4 +1,3 @@
-using UnityEngine;
 
 /// <summary>
 /// Classic board: the endless board's rules on a level from the level data. Row 0 is the top row

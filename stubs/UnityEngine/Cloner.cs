@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -13,7 +12,7 @@ namespace UnityEngine
 	{
 		static readonly object Skip = new object();
 
-		internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
+		internal static T Clone<T>(T original, Vector3? position, Quaternion? rotation) where T : Object
 		{
 			var srcRoot = original as GameObject ?? (original as Component)?.gameObject;
 			if (srcRoot == null) throw new ArgumentException("Only GameObjects and components can be instantiated here", nameof(original));
@@ -25,7 +24,6 @@ namespace UnityEngine
 				copy.name = srcRoot.name + "(Clone)";
 				foreach (var pair in map)
 					if (pair.Key is Component src) CopyFields(src, pair.Value, map);
-				if (parent != null) copy.transform.SetParent(parent, false);
 				if (position.HasValue) copy.transform.position = position.Value;
 				if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 				if (copy.activeInHierarchy) Runtime.Activate(copy);

@@ -9,12 +9,12 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 6.4f;
+		const float OrthographicSize = 6.4f;
 
 		/// <summary>The enabled camera tagged "MainCamera".</summary>
 		public static Camera main => Runtime.behaviours.OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.tag == "MainCamera");
 
-		float PixelsPerUnit => Screen.height / (2f * orthographicSize);
+		float PixelsPerUnit => Screen.height / (2f * OrthographicSize);
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
@@ -89,10 +89,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		[field: SerializeField] public AudioClip clip { get; set; }
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; EngineHost.Say($"music: {clip?.name} playing"); }
-		public void Pause() { isPlaying = false; EngineHost.Say($"music: {clip?.name} paused"); }
-		public void PlayOneShot(AudioClip c) => EngineHost.Say($"sound: {c?.name}");
+		public void Play() { EngineHost.Say($"music: {clip?.name} playing"); }
+		public void Pause() { EngineHost.Say($"music: {clip?.name} paused"); }
 	}
 
 	[Serializable]

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static int SceneIndex(string name) => Array.IndexOf(SceneNames, name);
 		public static string ActiveScene => SceneManagement.SceneManager.active;
 		public static IEnumerable<GameObject> SceneObjects => Runtime.sceneObjects.Where(g => !g.destroyed);
-		public static IEnumerable<Component> Components(this GameObject go) => go.components;
 
 		/// <summary>Clears the scene and the engine's state, keeps prefs in memory unless a file is named.</summary>
 		public static void Reset(int seed, string prefsFile = null)

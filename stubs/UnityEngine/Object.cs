@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -26,13 +25,11 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 		public override string ToString() => name;
 
-		public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null, null);
+		public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-			=> Cloner.Clone(original, null, position, rotation);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, null, null);
+			=> Cloner.Clone(original, position, rotation);
 
 		/// <summary>Removes the object at the end of the frame, or after t seconds.</summary>
 		public static void Destroy(Object obj, float t = 0f)

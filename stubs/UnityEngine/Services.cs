@@ -39,9 +39,9 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 720;
-		public static int height { get; set; } = 1280;
-		public static float dpi { get; set; } = 320;
+		public static int width => 720;
+		public static int height => 1280;
+		public static float dpi => 320;
 	}
 
 	public static class Debug
@@ -94,12 +94,8 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
 		public static void SetInt(string key, int value) { values[key] = value.ToString(); Save(); }
-		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) ? v : defaultValue;
-		public static void SetString(string key, string value) { values[key] = value; Save(); }
-		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteAll() { values.Clear(); Save(); }
 
-		public static void Save()
+		static void Save()
 		{
 			if (file != null) File.WriteAllLines(file, values.Select(p => p.Key + "\t" + p.Value));
 		}
