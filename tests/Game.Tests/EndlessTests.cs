@@ -8,7 +8,10 @@ public class EndlessTests : Play
 	public void StartLoadsTenRowsAndOpensPlay()
 	{
 		Start("GameScene", "ENDLESS_MODE");
+		Until(() => Shown("End"));
 		PlayOpen();
+		Assert.False(Shown("Began"));
+		Assert.True(Scene.FlashLight[8].activeSelf);
 		Assert.Equal(100, Board.Count);
 		Assert.Equal(10, Board.Select(b => b._positionY).Distinct().Count());
 		Assert.Equal("l 1", TextOf("Level"));
@@ -117,7 +120,7 @@ public class EndlessRoundTests : Play
 	[Fact]
 	public void ReachingTheScoreTargetWinsCoinsHighScoreAndNextLevel()
 	{
-		Start("GameScene", "ENDLESS_MODE", 1, ("Money", 1000));
+		Start("GameScene", "ENDLESS_MODE", 3, ("Money", 1000));
 		PlayOpen();
 		GameManager.currentInstance.CurrentScore = GameManager.SCORE_EACH_LEVEL - 1;
 		Do("wait 0.5");
@@ -129,8 +132,9 @@ public class EndlessRoundTests : Play
 		Assert.Equal(40000, PlayerPrefs.GetInt("ENDLESS_MODE"));
 		Do("click Next", "wait 4");
 		Assert.False(Game.GameEnded);
-		Assert.Equal("l 2", TextOf("Level"));
+		Assert.Equal("l 4", TextOf("Level"));
 		Assert.Equal(80000, GameManager.currentInstance.ScoreTargetEndless);
+		Assert.Equal(4, ((BubbleBoardEndless)Game._board).bubbleTypes);
 		NoErrors();
 	}
 }

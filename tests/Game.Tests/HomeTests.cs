@@ -21,6 +21,26 @@ public class HomeTests : Play
 		EngineHost.LoadScene("HomeScene");
 		Do("wait 0.1");
 		Assert.False(Shown("MoreGames"));
+		var promoted = VGLib.vgLib.smartMoreApps.ToList();
+		VGLib.vgLib.smartMoreApps.Clear();
+		EngineHost.LoadScene("HomeScene");
+		Do("wait 0.1");
+		VGLib.vgLib.smartMoreApps.AddRange(promoted);
+		Assert.False(Shown("MoreGamesButton"));
+	}
+
+	[Fact]
+	public void CoinsAndStockLastInThePrefsFileBetweenRuns()
+	{
+		string file = System.IO.Path.GetTempFileName();
+		Program.Start("HomeScene", null, 1, 7, file, false);
+		PlayerPrefs.SetInt("Money", 1500);
+		Do("wait 0.1", "click ShopButton", "click BuyBomb", "quit");
+		Program.Start("HomeScene", null, 1, 7, file, false);
+		Do("wait 0.1", "click ShopButton");
+		System.IO.File.Delete(file);
+		Assert.Equal("500", TextOf("ShopCoins"));
+		Assert.Equal("1", TextOf("BombStock"));
 	}
 
 	[Fact]

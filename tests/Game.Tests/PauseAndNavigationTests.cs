@@ -25,15 +25,16 @@ public class PauseAndNavigationTests : Play
 	}
 
 	[Theory]
-	[InlineData("PauseRestart", "GameScene")]
-	[InlineData("PauseHome", "HomeScene")]
-	public void PausePopupRestartsOrGoesHome(string button, string scene)
+	[InlineData("PauseRestart", "ENDLESS_MODE", "GameScene", 1)]
+	[InlineData("PauseHome", "ENDLESS_MODE", "HomeScene", 6)]
+	[InlineData("PauseHome", "CLASSIC_MODE", "SelectLevel", 6)]
+	public void PausePopupRestartsOrGoesHome(string button, string mode, string scene, int level)
 	{
-		Start("GameScene", "ENDLESS_MODE", 3);
+		Start("GameScene", mode, 6);
 		PlayOpen();
 		Do("click Pause", "click " + button, "wait 0.1");
 		Assert.Equal(scene, EngineHost.ActiveScene);
-		Assert.Equal(scene == "GameScene" ? 1 : 3, GlobalData.currentLevel);
+		Assert.Equal(level, GlobalData.currentLevel);
 	}
 
 	[Theory]
