@@ -190,7 +190,7 @@ public class Bubble : MonoBehaviour
 		float wait = dem * DROP_SPACING;
 		dem++;
 		delayDrop = wait + DROP_SPACING;
-		this.GetComponent<MovingQueue>().moveTo(this.transform.position + new Vector3(0f, -DROP_DISTANCE, 0f), DROP_TIME);
+		GameplayController.Instance.StartCoroutine(this.GetComponent<MovingQueue>().tweenTo(this.transform.position + new Vector3(0f, -DROP_DISTANCE, 0f), DROP_TIME, Vector3.zero));
 		yield return new WaitForSeconds(wait);
 		AudioController.Play("drop");
 		this.AddScore(DROP_SCORE, BubblePrefabManager._instance.ScoreListDrop, "ScoreDrop");

@@ -15,7 +15,7 @@ public static class Scenes
 	public static readonly List<GameObject> Panels = new List<GameObject>();
 
 	/// <summary>Where the board's bubble grid starts: ten cells a row, centred between the walls.</summary>
-	public const float BoardLeft = -2.375f;
+	const float BoardLeft = -2.375f;
 
 	public static void Install()
 	{
@@ -98,9 +98,9 @@ public static class Scenes
 		return popup;
 	}
 
-	static GameObject Panel(string name, Transform parent, bool active = false)
+	static GameObject Panel(string name, Transform parent)
 	{
-		var go = Obj(name, parent, 0, 0, active);
+		var go = Obj(name, parent, 0, 0, false);
 		Panels.Add(go);
 		return go;
 	}
@@ -173,7 +173,8 @@ public static class Scenes
 		return cart;
 	}
 
-	/// <summary>An offer row: the row is the button; child 2 says the offer, child 3 shows its coins.</summary>
+	/// <summary>An offer row: the row is the button; child 2 says the offer, child 3 (a label
+	/// taking no clicks) shows its coins.</summary>
 	static Button OfferRow(string name, Transform parent, CartController cart, string method, out Button coinButton)
 	{
 		var row = Btn(name, parent, cart, method);
@@ -181,6 +182,7 @@ public static class Scenes
 		Label(name + "Title", row.transform, name);
 		Label(name + "Info", row.transform);
 		coinButton = Btn(name + "Coin", row.transform, null, null);
+		coinButton.interactable = false;
 		Label(name + "CoinText", coinButton.transform);
 		return row;
 	}
