@@ -71,7 +71,7 @@ namespace UnityEngine
 		{
 			switch (v)
 			{
-				case null: return null;
+				case null: return Skip;
 				case Object o: return map.TryGetValue(o, out var m) ? m : o;
 				case string _: return v;
 				case Array a:

@@ -22,7 +22,7 @@ namespace UnityEngine
 			return new Vector3(c.x + (p.x - Screen.width / 2f) / PixelsPerUnit, c.y + (p.y - Screen.height / 2f) / PixelsPerUnit, c.z + p.z);
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 p)
+		internal Vector3 WorldToScreenPoint(Vector3 p)
 		{
 			var c = transform.position;
 			return new Vector3((p.x - c.x) * PixelsPerUnit + Screen.width / 2f, (p.y - c.y) * PixelsPerUnit + Screen.height / 2f, p.z - c.z);
@@ -56,7 +56,7 @@ namespace UnityEngine
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture.name };
 	}
 
-	public enum TextureFormat { ARGB32, RGBA32, RGB24, ATC_RGB4 }
+	public enum TextureFormat { ATC_RGB4 }
 
 	public class Texture2D : Object
 	{
@@ -142,7 +142,7 @@ namespace UnityEngine
 			elapsed = from < 0 ? 0 : elapsed + dt;
 			foreach (var e in clip.events.ToList())
 			{
-				if (e.time > from && e.time <= elapsed || from < 0 && e.time <= 0)
+				if (e.time > from && e.time <= elapsed)
 				{
 					foreach (var mb in gameObject.components.OfType<MonoBehaviour>().ToList())
 						Runtime.Send(mb, e.functionName);

@@ -16,11 +16,10 @@ namespace UnityEngine
 		/// <summary>Where stand-in services say what they do (sound, ad, URL, scene load, quit).</summary>
 		public static Action<string> Output = Console.WriteLine;
 		public static Action<string> ErrorOutput = Console.Error.WriteLine;
-		public static Action<string> Log;
 		public static readonly List<string> Errors = new List<string>();
 
 		public static void Say(string line) => Output?.Invoke(line);
-		public static int SceneIndex(string name) => Array.IndexOf(SceneNames, name);
+		internal static int SceneIndex(string name) => Array.IndexOf(SceneNames, name);
 		public static string ActiveScene => SceneManagement.SceneManager.active;
 		public static IEnumerable<GameObject> SceneObjects => Runtime.sceneObjects.Where(g => !g.destroyed);
 
@@ -48,9 +47,6 @@ namespace UnityEngine
 			try { return build(); }
 			finally { Runtime.creatingAssets--; }
 		}
-
-		/// <summary>Runs build with Awake/OnEnable held back until all fields are set, as a scene loads.</summary>
-		public static void Build(Action build) => Runtime.Deferred(build);
 
 		public static void Frame()
 		{

@@ -12,12 +12,8 @@ namespace UnityEngine
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
-		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-		public override bool Equals(object o) => o is Vector2 v && v.x == x && v.y == y;
-		public override int GetHashCode() => HashCode.Combine(x, y);
 		public override string ToString() => $"({x:F2}, {y:F2})";
 	}
 
@@ -44,7 +40,7 @@ namespace UnityEngine
 	public struct Quaternion
 	{
 		public float x, y, z, w;
-		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -57,7 +53,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Unity's order: z, then x, then y.</summary>
-		public static Quaternion Euler(float ex, float ey, float ez)
+		internal static Quaternion Euler(float ex, float ey, float ez)
 			=> AngleAxis(ey, new Vector3(0, 1, 0)) * AngleAxis(ex, new Vector3(1, 0, 0)) * AngleAxis(ez, Vector3.forward);
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(

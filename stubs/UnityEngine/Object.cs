@@ -88,7 +88,7 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-		public Component AddComponent(Type type)
+		internal Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-		public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+		internal Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 
 		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
 	}
@@ -188,7 +188,7 @@ namespace UnityEngine
 				if (value) Runtime.CallEnable(this); else Runtime.CallDisable(this);
 			}
 		}
-		public bool isActiveAndEnabled => enabledValue && gameObject.activeInHierarchy;
+		internal bool isActiveAndEnabled => enabledValue && gameObject.activeInHierarchy;
 
 		internal virtual void OnEngineEnable() { }
 		internal virtual void OnEngineDisable() { }
@@ -236,8 +236,9 @@ namespace UnityEngine
 
 		public void StopCoroutine(IEnumerator routine) => Runtime.StopCoroutines(c => c.owner == this && c.root == routine);
 		public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutines(c => c == routine);
-		/// <summary>Stops this behaviour's coroutines whose iterator method has the given name.</summary>
-		public void StopCoroutine(string methodName) => Runtime.StopCoroutines(c => c.owner == this && Runtime.IteratorName(c.root) == methodName);
+		/// <summary>Stops the coroutines started by this name; none are here, as StartCoroutine takes
+		/// only iterators, so this stops nothing, as in Unity for iterator-started ones.</summary>
+		public void StopCoroutine(string methodName) { }
 		public void StopAllCoroutines() => Runtime.StopCoroutines(c => c.owner == this);
 
 		public void Invoke(string methodName, float time) => Runtime.invokes.Add((this, methodName, Runtime.time + time));

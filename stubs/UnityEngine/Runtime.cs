@@ -41,8 +41,7 @@ namespace UnityEngine
 			try
 			{
 				var args = m.GetParameters().Length == 1 ? new[] { arg } : null;
-				var result = m.Invoke(target, args);
-				if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+				m.Invoke(target, args);
 			}
 			catch (TargetInvocationException e) { Error(e.InnerException); }
 			return true;
@@ -119,13 +118,6 @@ namespace UnityEngine
 				if (!b.destroyed && b.gameObject.activeInHierarchy) Wake(b);
 		}
 
-		internal static string IteratorName(IEnumerator routine)
-		{
-			string n = routine.GetType().Name;
-			int open = n.IndexOf('<'), close = n.IndexOf('>');
-			return open >= 0 && close > open ? n.Substring(open + 1, close - open - 1) : n;
-		}
-
 		internal static void StopCoroutines(Predicate<Coroutine> which)
 		{
 			foreach (var c in coroutines)
@@ -138,7 +130,12 @@ namespace UnityEngine
 		{
 			while (true)
 			{
-				if (co.stack.Count == 0) { co.done = true; return; }
+				if (co.stack.Count == 0)
+				{
+					co.done = true;
+					foreach (var parent in coroutines.Where(w => w.waitingOn == co && !w.done).ToList()) Advance(parent);
+					return;
+				}
 				var top = co.stack.Peek();
 				bool moved;
 				try { moved = top.MoveNext(); }
@@ -237,18 +234,18 @@ namespace UnityEngine
 			foreach (var b in behaviours.ToList())
 				if (!b.destroyed && b.isActiveAndEnabled) b.Tick(dt);
 
+			foreach (var d in destroys.Where(d => d.due <= time + 1e-6).ToList())
+			{
+				destroys.Remove(d);
+				DestroyNow(d.target);
+			}
+
 			foreach (var co in coroutines.Where(c => c.atEndOfFrame && !c.done).ToList())
 			{
 				co.atEndOfFrame = false;
 				Advance(co);
 			}
 			coroutines.RemoveAll(c => c.done);
-
-			foreach (var d in destroys.Where(d => d.due <= time + 1e-6).ToList())
-			{
-				destroys.Remove(d);
-				DestroyNow(d.target);
-			}
 
 			if (pendingScene != null)
 			{

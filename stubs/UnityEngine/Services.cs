@@ -13,7 +13,7 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 	}
 
-	public enum KeyCode { None, Escape }
+	public enum KeyCode { Escape }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
@@ -46,7 +46,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) => EngineHost.Log?.Invoke(message?.ToString());
+		/// <summary>Unity writes these to the player's log file; this player keeps none.</summary>
+		public static void Log(object message) { }
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
