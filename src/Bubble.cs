@@ -158,7 +158,8 @@ public class Bubble : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pops the bubble after its ripple delay: its score, a pooled score text and a break effect.
+	/// Pops the bubble after its ripple delay: its score (which also counts towards the shot's
+	/// label), a pooled score text and a break effect.
 	/// GameplayController.timeCount keeps the longest delay of the batch and vecCount the place of
 	/// that bubble, where the shot's label shows.
 	/// </summary>
@@ -178,6 +179,7 @@ public class Bubble : MonoBehaviour
 		}
 		yield return new WaitForSeconds(delay);
 		AudioController.Play(this.isIceBubble ? "icebreak" : "break");
+		GameManager.currentInstance.ScoreInOneShoot += KILL_SCORE;
 		this.AddScore(KILL_SCORE, BubblePrefabManager._instance.ScoreList, "ScoreKill");
 		Pooled(BubblePrefabManager._instance.EffBreakBubbleList, BubblePrefabManager._instance.EffBreakBubblePrefabs, this.transform.position);
 		Destroy(this.gameObject);
@@ -214,7 +216,6 @@ public class Bubble : MonoBehaviour
 	void AddScore(int score, List<GameObject> pool, string clip)
 	{
 		GameManager.currentInstance.CurrentScore += score;
-		GameManager.currentInstance.ScoreInOneShoot += score;
 		GameObject text = Pooled(pool, BubblePrefabManager._instance.ScoreText, this.transform.position);
 		text.GetComponent<TextMesh>().text = score.ToString();
 		text.GetComponent<Animation>().Play(clip);

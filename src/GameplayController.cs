@@ -1470,6 +1470,8 @@ public class GameplayController : MonoBehaviour
     {
         Score = GameManager.currentInstance.CurrentScore;
         txtCurScore.text = Score.ToString("n0");
+        // Rescued dragons, as the level intro first shows them: "current/target" outside endless mode.
+        txtTarget.text = GameManager.currentInstance.CurrentDragon + (GlobalData.gameMode != GlobalData.GameMode.ENDLESS_MODE ? "/" + GameManager.currentInstance.DragonTarget : "");
 
         // The shown count includes the loaded and waiting bubbles. CreateBubbleShoot has already
         // taken them off RemainBubbleShoot. Example: 6 remaining plus both slots filled shows 8.

@@ -405,6 +405,7 @@ public static class Scenes
 		scene.OutofItem = Picture("OutOfItem", playOn);
 		scene.OutofMoves = Art("OutOfMoves");
 		scene.Cost_Continue = Label("ContinueCost", playOn, "2,000").gameObject;
+		scene.Cost_Continue.SetActive(false);
 		scene.btn_PlayOn = Btn("PlayOn", playOn, gameplay, "Power", 5);
 		scene.btn_PlayOnEndless = Btn("PlayOnCoins", playOn, scene, "PlayOnEndless", null, false, false);
 		Btn("PlayOnClose", playOn, scene, "ClosePlayOn");

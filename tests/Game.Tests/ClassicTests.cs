@@ -50,6 +50,7 @@ public class ClassicTests : Play
 	{
 		Start("GameScene", "CLASSIC_MODE", 6);
 		Do("wait 1", "click Skip", "wait 0.1");
+		Assert.Equal(GameplayController.botLimit, Board.Min(b => b.transform.position.y), 3);
 		var data = new MapData().LoadClassicMapData()[5];
 		Assert.Equal(data.Sum(r => r.Count(id => id != 0)), Board.Count);
 		Assert.Equal(data[0][0], Cell(0, 0).ID);

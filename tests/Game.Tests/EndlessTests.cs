@@ -24,8 +24,8 @@ public class EndlessTests : Play
 	{
 		Start("GameScene", "ENDLESS_MODE");
 		PlayOpen();
-		// Row 1 keeps (3,1) and (4,1), colour of the shot; (3,0) hangs from (3,1) alone.
-		Carve(b => b._positionY >= 2 || b._positionY == 1 && (b._positionX == 3 || b._positionX == 4) || b._positionY == 0 && b._positionX == 3,
+		// Row 1 keeps (1,1) to (4,1) in the shot's colour; (3,0) hangs from (2,1) and (3,1) alone.
+		Carve(b => b._positionY >= 2 || b._positionY == 1 && b._positionX >= 1 && b._positionX <= 4 || b._positionY == 0 && b._positionX == 3,
 			b => b._positionY == 1 ? Loaded.ID : b._positionY == 0 ? Loaded.ID % 6 + 1 : (Loaded.ID + 1) % 6 + 1);
 		var shot = Loaded;
 		var hanging = Cell(3, 0);
@@ -36,7 +36,7 @@ public class EndlessTests : Play
 		Assert.Equal(Bubble.BUBBLE_RADIUS + Game._board.ReduceY(), shot.transform.localPosition.y, 3);
 		Assert.Null(Cell(3, 1));
 		Assert.DoesNotContain(hanging, Board);
-		Assert.Equal(3 * 60 + 120, GameManager.currentInstance.CurrentScore);
+		Assert.Equal(5 * 60 + 120, GameManager.currentInstance.CurrentScore);
 		Assert.True(Heard("fatastic"));
 		Assert.Null(Find("Fantastic(Clone)"));
 		Assert.True(Game.imaSkillOn.fillAmount > 0);

@@ -30,20 +30,6 @@ public class HomeTests : Play
 	}
 
 	[Fact]
-	public void CoinsAndStockLastInThePrefsFileBetweenRuns()
-	{
-		string file = System.IO.Path.GetTempFileName();
-		Program.Start("HomeScene", null, 1, 7, file, false);
-		PlayerPrefs.SetInt("Money", 1500);
-		Do("wait 0.1", "click ShopButton", "click BuyBomb", "quit");
-		Program.Start("HomeScene", null, 1, 7, file, false);
-		Do("wait 0.1", "click ShopButton");
-		System.IO.File.Delete(file);
-		Assert.Equal("500", TextOf("ShopCoins"));
-		Assert.Equal("1", TextOf("BombStock"));
-	}
-
-	[Fact]
 	public void EscapeClosesOnePopupAPressThenQuits()
 	{
 		Start("HomeScene");

@@ -43,14 +43,31 @@ public class PowerTests : Play
 	public void ExtendLengthensTheAimGuide()
 	{
 		Stocked(1);
-		int Dots() => Game._shootArrow.Highlight.transform.childCount == 0 ? 0
-			: Enumerable.Range(0, Game._shootArrow.Highlight.transform.childCount).Count(i => Game._shootArrow.Highlight.transform.GetChild(i).gameObject.activeSelf);
+		var dots = Game._shootArrow.Highlight.transform;
+		Transform[] Shown() => Enumerable.Range(0, dots.childCount).Select(dots.GetChild).Where(d => d.gameObject.activeSelf).ToArray();
+		void Aim(float x, float y)
+		{
+			EngineHost.Mouse(new Vector2(x, y), true);
+			Do("wait 0.1");
+		}
+		void Cancel()
+		{
+			EngineHost.Mouse(new Vector2(2.6f, -3f), false);
+			Do("wait 0.1");
+		}
+		Aim(-2.6f, -1.8f);
+		Assert.Equal(10, Shown().Length);
+		Cancel();
 		Do("click Extend", "wait 1");
-		EngineHost.Mouse(new Vector2(-2.6f, -1.8f), true);
-		Do("wait 0.1");
-		Assert.Equal(25, Dots());
-		EngineHost.Mouse(new Vector2(-2.6f, -1.8f), false);
-		Do("wait 0.1");
+		Aim(0, 3);
+		Assert.InRange(Shown().Length, 1, 24);
+		Assert.True(Shown().Last().position.y < Board.Min(b => b.transform.position.y));
+		Cancel();
+		Aim(-2.6f, -1.8f);
+		var guide = Shown();
+		Assert.Equal(25, guide.Length);
+		Assert.All(guide, d => Assert.InRange(d.position.x, GameplayController.leftWall, GameplayController.rightWall));
+		Assert.True(guide.Last().position.x > guide.Min(d => d.position.x));
 		Assert.Equal(0, PlayerPrefs.GetInt("NumberExtend"));
 	}
 

@@ -46,6 +46,7 @@ public class SpecialBubbleTests : Play
 		Do("wait 1.5");
 		Assert.DoesNotContain(animal, Board);
 		Assert.Equal(1, GameManager.currentInstance.CurrentDragon);
+		Assert.Equal("1", Game.txtTarget.text);
 		Assert.True(Heard("throught", 2));
 	}
 }
