@@ -57,16 +57,18 @@ public class ClassicTests : Play
 		Assert.Equal(data[5][9], Cell(9, -5).ID);
 		Assert.Equal(4, GameManager.currentInstance.DragonTarget);
 		PlayOpen();
+		Assert.Contains(Board, b => !b.gameObject.activeSelf && b.transform.position.y > GameplayController.topWall);
 		Assert.Equal("0/4", Game.txtTarget.text);
-		Assert.Equal("40", Game.txtBubble.text);
-		Assert.Equal(Board.Max(b => b.transform.position.y) - 5 * (Bubble.BUBBLE_RADIUS + Game._board.ReduceY()), Board.Min(b => b.transform.position.y), 3);
+		Assert.Equal("55", Game.txtBubble.text);
+		Assert.Equal(Board.Max(b => b.transform.position.y) - (data.Count - 1) * (Bubble.BUBBLE_RADIUS + Game._board.ReduceY()), Board.Min(b => b.transform.position.y), 3);
 	}
 
 	[Fact]
 	public void RescuingEveryDragonWinsStarsCoinsBestScoreAndTheNextLevel()
 	{
 		Level(6, ("Money", 100));
-		GameManager.currentInstance.CurrentScore = 20000;
+		// What is left on a won board drops, 120 points a bubble: 130 bubbles give 15600, two stars.
+		Carve(b => b._positionY <= -13, b => b.ID);
 		GameManager.currentInstance.CurrentDragon = GameManager.currentInstance.DragonTarget - 1;
 		Do("wait 0.5");
 		Assert.False(Game.GameEnded);
@@ -82,7 +84,7 @@ public class ClassicTests : Play
 		Assert.Equal(170, PlayerPrefs.GetInt("Money"));
 		Assert.Equal("170", TextOf("WinCoins"));
 		Assert.Equal(2, PlayerPrefs.GetInt("CLASSIC_MODEStar-6"));
-		Assert.True(PlayerPrefs.GetInt("CLASSIC_MODEHighScore-6") >= 20000);
+		Assert.Equal(15600, PlayerPrefs.GetInt("CLASSIC_MODEHighScore-6"));
 		Assert.Equal(1, PlayerPrefs.GetInt("CLASSIC_MODELevel-7"));
 		Do("click Next", "wait 0.1");
 		Assert.Equal("SelectLevel", EngineHost.ActiveScene);
