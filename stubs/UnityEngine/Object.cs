@@ -81,9 +81,7 @@ namespace UnityEngine
 			if (selfActive == value) return;
 			bool was = activeInHierarchy;
 			selfActive = value;
-			bool now = activeInHierarchy;
-			if (!was && now) Runtime.Activate(this);
-			else if (was && !now) Runtime.Deactivate(this);
+			Runtime.ActiveChanged(this, was);
 		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -151,9 +149,7 @@ namespace UnityEngine
 			parentTransform = p;
 			p?.children.Add(this);
 			if (worldPositionStays) position = world;
-			bool now = gameObject.activeInHierarchy;
-			if (!was && now) Runtime.Activate(gameObject);
-			else if (was && !now) Runtime.Deactivate(gameObject);
+			Runtime.ActiveChanged(gameObject, was);
 		}
 
 		public void SetAsFirstSibling()

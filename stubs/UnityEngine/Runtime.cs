@@ -80,6 +80,14 @@ namespace UnityEngine
 			Send(b, "OnDisable");
 		}
 
+		/// <summary>Sends the enable or disable messages when go's activeInHierarchy changed from was.</summary>
+		internal static void ActiveChanged(GameObject go, bool was)
+		{
+			bool now = go.activeInHierarchy;
+			if (!was && now) Activate(go);
+			else if (was && !now) Deactivate(go);
+		}
+
 		internal static void Activate(GameObject go)
 		{
 			if (go.isAsset) return;
