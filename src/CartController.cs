@@ -66,6 +66,12 @@ public class CartController : MonoBehaviour {
 		// Removing before adding keeps this instance subscribed at most once to the static event.
 		Vungle.onCachedAdAvailableEvent -= onCachedAdAvailable;
 		Vungle.onCachedAdAvailableEvent += onCachedAdAvailable;
+		Vungle.onAdStartedEvent -= adStarted;
+		Vungle.onAdStartedEvent += adStarted;
+		Vungle.onAdViewedEvent -= videoViewed;
+		Vungle.onAdViewedEvent += videoViewed;
+		Vungle.onAdFinishedEvent -= adFinished;
+		Vungle.onAdFinishedEvent += adFinished;
 		// Relies on hierarchy order: child 0 of the button is its coin label and sibling 2 of its
 		// parent is the description text.
 		rateApp.transform.GetChild (0).GetComponent<Text> ().text = VGLib.vgLib.rewardInfo.rate_reward.coin.ToString ();
@@ -118,9 +124,20 @@ public class CartController : MonoBehaviour {
 
 	}
 
+	/// <summary>Only a video started from the free-coins offer (PlayVideo) pays, once fully viewed.</summary>
 	public void adFinished()
 	{
+		if (isAddCoin && GameManager.isVidFree)
+			AddCoin (VGLib.vgLib.rewardInfo.video_reward.coin);
+		isAddCoin = false;
+		GameManager.isVidFree = false;
+	}
 
+	private void OnDestroy() {
+		Vungle.onCachedAdAvailableEvent -= onCachedAdAvailable;
+		Vungle.onAdStartedEvent -= adStarted;
+		Vungle.onAdViewedEvent -= videoViewed;
+		Vungle.onAdFinishedEvent -= adFinished;
 	}
 
 	/// <summary>

@@ -37,8 +37,20 @@ public class GameSceneController : MonoBehaviour
 		// least three sprites.
 		bg.GetComponent<SpriteRenderer>().sprite = bgArr[UnityEngine.Random.Range(0,3)];
 		instance = this;
+		Vungle.onAdStartedEvent -= adStarted;
+		Vungle.onAdStartedEvent += adStarted;
+		Vungle.onAdViewedEvent -= videoViewed;
+		Vungle.onAdViewedEvent += videoViewed;
+		Vungle.onAdFinishedEvent -= adFinished;
+		Vungle.onAdFinishedEvent += adFinished;
 		StartCoroutine (StartGame ());
 	} 
+
+	void OnDestroy() {
+		Vungle.onAdStartedEvent -= adStarted;
+		Vungle.onAdViewedEvent -= videoViewed;
+		Vungle.onAdFinishedEvent -= adFinished;
+	}
 
 	IEnumerator StartGame()
 	{
@@ -338,7 +350,9 @@ public class GameSceneController : MonoBehaviour
 	}
 
 	void videoViewed (double timeWatched, double timeDuration) {
-		if (timeWatched == timeDuration) {
+		// Only a video started from the lose offer (PlayVideoAd) continues the game.
+		if (timeWatched == timeDuration && gamePlayController.isVideo && !GameManager.isVidFree) {
+			PlayOnEndlessVideo ();
 		}
 	}
 

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-	const string Usage = "usage: Player [--seed N] [--prefs FILE] [--offline] SCENE [MODE] [LEVEL]\n"
+	const string Usage = "usage: Player [--seed N] [--prefs FILE] [--offline] [--ad] SCENE [MODE] [LEVEL]\n"
 		+ "commands: wait SECONDS | tap X Y | drag X1 Y1 X2 Y2 | key escape | click NAME [N] | focus on|off | show | prefs | quit";
 
 	static bool quit;
@@ -21,13 +21,14 @@ public static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		int seed = Environment.TickCount;
 		string prefs = "player.prefs";
-		bool offline = false;
+		bool offline = false, ad = false;
 		var rest = new List<string>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--seed" && i + 1 < args.Length) seed = int.Parse(args[++i]);
 			else if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
 			else if (args[i] == "--offline") offline = true;
+			else if (args[i] == "--ad") ad = true;
 			else rest.Add(args[i]);
 		}
 		if (rest.Count == 0 || Array.IndexOf(EngineHost.SceneNames, rest[0]) < 1)
@@ -35,7 +36,7 @@ public static class Program
 			Console.Error.WriteLine(Usage);
 			return 2;
 		}
-		Start(rest[0], rest.Count > 1 ? rest[1] : null, rest.Count > 2 ? int.Parse(rest[2]) : 1, seed, prefs, offline);
+		Start(rest[0], rest.Count > 1 ? rest[1] : null, rest.Count > 2 ? int.Parse(rest[2]) : 1, seed, prefs, offline, ad);
 		bool echo = Console.IsInputRedirected;
 		string line;
 		while (!quit && (line = Console.ReadLine()) != null)
@@ -47,11 +48,12 @@ public static class Program
 	}
 
 	/// <summary>Starts a scene as the app would: mode and level as the menus would have set them.</summary>
-	public static void Start(string scene, string mode, int level, int seed, string prefsFile, bool offline)
+	public static void Start(string scene, string mode, int level, int seed, string prefsFile, bool offline, bool ad = false)
 	{
 		Scenes.Install();
 		EngineHost.QuitHandler = () => quit = true;
 		EngineHost.Reset(seed, prefsFile);
+		Vungle.SetAdvertAvailable(ad);
 		Application.internetReachability = offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 		if (mode != null) GlobalData.gameMode = (GlobalData.GameMode)Enum.Parse(typeof(GlobalData.GameMode), mode);
 		GlobalData.currentLevel = level;

@@ -17,6 +17,7 @@ namespace UnityEngine
 		public static Action<string> Output = Console.WriteLine;
 		public static Action<string> ErrorOutput = Console.Error.WriteLine;
 		public static readonly List<string> Errors = new List<string>();
+		static readonly List<Action> nextFrame = new List<Action>();
 
 		public static void Say(string line) => Output?.Invoke(line);
 		internal static int SceneIndex(string name) => Array.IndexOf(SceneNames, name);
@@ -31,6 +32,7 @@ namespace UnityEngine
 			Runtime.frame = 0;
 			Runtime.pendingScene = null;
 			Errors.Clear();
+			nextFrame.Clear();
 			Input.keysUp.Clear();
 			Input.touches.Clear();
 			Input.mouseDown = Input.mouseHeld = Input.mouseUp = false;
@@ -48,8 +50,14 @@ namespace UnityEngine
 			finally { Runtime.creatingAssets--; }
 		}
 
+		/// <summary>Runs an action at the start of the next frame (as a plug-in's callback comes back to the app).</summary>
+		public static void NextFrame(Action action) => nextFrame.Add(action);
+
 		public static void Frame()
 		{
+			var due = nextFrame.ToList();
+			nextFrame.Clear();
+			foreach (var action in due) action();
 			Runtime.Frame(FrameStep);
 			Input.keysUp.Clear();
 			Input.mouseDown = Input.mouseUp = false;

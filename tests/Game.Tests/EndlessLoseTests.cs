@@ -51,16 +51,34 @@ public class EndlessLoseTests : Play
 		Assert.False(Shown("RatePopup"));
 	}
 
-	[Fact]
-	public void CachedAdOffersAVideoFirst()
+	void LoseWithAnAdCached()
 	{
-		Start("GameScene", "ENDLESS_MODE");
+		Start("GameScene", "ENDLESS_MODE", 1, ("Money", 300));
 		PlayOpen();
 		Vungle.SetAdvertAvailable(true);
 		Game.Lose();
 		Do("wait 2");
 		Assert.True(Shown("VideoPopup"));
 		Assert.False(Shown("PlayOnPopup"));
+	}
+
+	[Fact]
+	public void CachedAdOffersAVideoFirstThatContinuesTheGameWithoutCoins()
+	{
+		LoseWithAnAdCached();
+		float y = Game._board.transform.position.y;
+		Do("click WatchVideoAd", "wait 4.5");
+		Assert.True(Game._board.transform.position.y > y + 2);
+		Do("wait 3");
+		Assert.False(Shown("VideoPopup") || Shown("PlayOnPopup") || Shown("LosePopup"));
+		Assert.False(Game.GameEnded);
+		Assert.Equal(300, PlayerPrefs.GetInt("Money"));
+	}
+
+	[Fact]
+	public void UnwatchedVideoOfferRunsOutIntoTheLoseFlow()
+	{
+		LoseWithAnAdCached();
 		Do("wait 14");
 		Assert.False(Shown("VideoPopup"));
 		Assert.True(Shown("LosePopup"));

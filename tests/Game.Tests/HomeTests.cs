@@ -93,9 +93,11 @@ public class HomeTests : Play
 	}
 
 	[Fact]
-	public void VideoButtonWaitsForACachedAd()
+	public void VideoButtonWaitsForACachedAdAndPaysOnceWhenWatched()
 	{
-		Start("HomeScene");
+		Start("HomeScene", null, 1, ("Money", 50));
+		Do("wait 0.1");
+		EngineHost.LoadScene("HomeScene"); // the earlier scene's shop must not pay too
 		Do("wait 0.1", "click GetFreeCoinsButton");
 		var video = Find("WatchVideo").GetComponent<Button>();
 		Assert.False(video.interactable);
@@ -103,6 +105,9 @@ public class HomeTests : Play
 		Assert.True(video.interactable);
 		Do("click WatchVideo");
 		Assert.Contains("ad: video ad played", Said);
+		Do("wait 3");
+		Assert.Equal(150, PlayerPrefs.GetInt("Money"));
+		Assert.Equal("150", TextOf("FreeCoins"));
 	}
 
 	[Fact]

@@ -18,7 +18,6 @@ public abstract class Play
 		GlobalData.VideoCount = GlobalData.LoseCount = GlobalData.RateCount = 0;
 		VGAdsController.isFirstTime = true;
 		CreateButton.StartPointIndex = -1;
-		Vungle.SetAdvertAvailable(false);
 		AudioController.SetGlobalVolume(1f);
 		EngineHost.Output = Said.Add;
 		Program.Start(scene, mode, level, 7, null, false);
