@@ -439,8 +439,8 @@ public class BubbleBoardEndless : IBubbleBoard
 			obj = this.GetBubbleAtGrid(rx, ry);
 			if (obj == null)
 			{
-				// Filled cells stay in columns 1 to 9.
-				if (rx > 0)
+				// Filled cells stay in columns 0 to 9.
+				if (rx >= 0)
 				{
 					this.CreateBubbleAt(rx, ry, color, true);
 				}
@@ -467,7 +467,7 @@ public class BubbleBoardEndless : IBubbleBoard
 					{
 						// -ry < 0 means ry > 0, which holds for any row at or above 0 after adding
 						// 1.
-						if (rx > 0 && -ry < 0)
+						if (rx >= 0 && -ry < 0)
 						{
 							this.CreateBubbleAt(rx, ry, color, true);
 						}
@@ -491,7 +491,7 @@ public class BubbleBoardEndless : IBubbleBoard
 			obj = this.GetBubbleAtGrid(rx, ry);
 			if (obj == null)
 			{
-				if (rx > 0)
+				if (rx >= 0)
 				{
 					this.CreateBubbleAt(rx, ry, color, true);
 				}
@@ -1195,9 +1195,8 @@ public class BubbleBoardEndless : IBubbleBoard
 			// to 1.
 			while ((num <= 0 || num >= 7) && num2 <= 50)
 			{
-				// Range's upper bound is exclusive, so indices run from 0 to Count-2. With one
-				// bubble it returns 0.
-				int index = UnityEngine.Random.Range(0, this._bubbleList.Count - 1);
+				// Range's upper bound is exclusive, so indices run from 0 to Count-1.
+				int index = UnityEngine.Random.Range(0, this._bubbleList.Count);
                 num = this._bubbleList[index].ID;
 				num2++;
 			}

@@ -43,6 +43,8 @@ public class CartController : MonoBehaviour {
 	private int spiralCount;
 	private bool checkOpenFree;
 	private bool isAddCoin;
+	private Coroutine coinCountDown;
+	private Coroutine coinCountUp;
 
 	public CartController ()
 	{
@@ -221,8 +223,8 @@ public class CartController : MonoBehaviour {
 				num_rain.text = _numRain.ToString ();
 				_money = PlayerPrefs.GetInt ("Money", 0);
 				PlayerPrefs.SetInt ("Money", _money - RAIN_COST);
-				StopCoroutine ("IEMinusCoin");
-				StartCoroutine (IEMinusCoin (RAIN_COST, _money));
+				if (coinCountDown != null) StopCoroutine (coinCountDown);
+				coinCountDown = StartCoroutine (IEMinusCoin (RAIN_COST, _money));
 				VGLib.vgLib.SendEvent ("Buy item rainbow bubble", "Buy Item", "Shop");
 			}
 			break;
@@ -236,8 +238,8 @@ public class CartController : MonoBehaviour {
 				num_ext.text = _numExtend.ToString ();
 				_money = PlayerPrefs.GetInt ("Money", 0);
 				PlayerPrefs.SetInt ("Money", _money - EXTEND_COST); 
-				StopCoroutine ("IEMinusCoin");
-				StartCoroutine (IEMinusCoin (EXTEND_COST, _money));
+				if (coinCountDown != null) StopCoroutine (coinCountDown);
+				coinCountDown = StartCoroutine (IEMinusCoin (EXTEND_COST, _money));
 				VGLib.vgLib.SendEvent ("Buy item extend bubble", "Buy Item", "Shop");
 			}
 			break;
@@ -251,8 +253,8 @@ public class CartController : MonoBehaviour {
 				num_penc.text = _numPencil.ToString ();
 				_money = PlayerPrefs.GetInt ("Money", 0);
 				PlayerPrefs.SetInt ("Money", _money - PENCIL_COST);
-				StopCoroutine ("IEMinusCoin");
-				StartCoroutine (IEMinusCoin (PENCIL_COST, _money));
+				if (coinCountDown != null) StopCoroutine (coinCountDown);
+				coinCountDown = StartCoroutine (IEMinusCoin (PENCIL_COST, _money));
 				VGLib.vgLib.SendEvent ("Buy item pencil", "Buy Item", "Shop");
 			}
 			break;
@@ -266,8 +268,8 @@ public class CartController : MonoBehaviour {
 				num_boom.text = _numBoom.ToString ();
 				_money = PlayerPrefs.GetInt ("Money", 0);
 				PlayerPrefs.SetInt ("Money", _money - BOOM_COST);
-				StopCoroutine ("IEMinusCoin");
-				StartCoroutine (IEMinusCoin (BOOM_COST, _money));
+				if (coinCountDown != null) StopCoroutine (coinCountDown);
+				coinCountDown = StartCoroutine (IEMinusCoin (BOOM_COST, _money));
 				VGLib.vgLib.SendEvent ("Buy item boom bubble", "Buy Item", "Shop");
 			}
 			break;
@@ -444,8 +446,8 @@ public class CartController : MonoBehaviour {
 
 		int diem = PlayerPrefs.GetInt ("Money", 0);
 		PlayerPrefs.SetInt ("Money", diem + coin);
-		StopCoroutine ("IEIncCoins");
-		StartCoroutine (IEIncCoins (coin, diem));
+		if (coinCountUp != null) StopCoroutine (coinCountUp);
+		coinCountUp = StartCoroutine (IEIncCoins (coin, diem));
 	}
 
 	/// <summary>

@@ -286,7 +286,7 @@ public class GameplayController : MonoBehaviour
         else
             if (GlobalData.gameMode == GlobalData.GameMode.ENDLESS_MODE)
         {
-            botDest = botLimit - (LowBubblePos + 1 * (Bubble.BUBBLE_RADIUS + _board.ReduceY()) * scaleRate + AlertLine.transform.position.y);
+            botDest = botLimit - ((LowBubblePos + 1) * (Bubble.BUBBLE_RADIUS + _board.ReduceY()) * scaleRate + AlertLine.transform.position.y);
         }
         #endregion
 
@@ -582,7 +582,7 @@ public class GameplayController : MonoBehaviour
 
         if (!GameEnded)
         {
-            StartCoroutine(UpdateLightBubble());
+            StartCoroutine("UpdateLightBubble");
         }
 
         _waitingBubble = null;
@@ -862,7 +862,7 @@ public class GameplayController : MonoBehaviour
             {
                 // The waiting bubble is rerolled if its colour no longer appears on the board.
                 // Special bubbles 60, 62 and 64 are kept as they are.
-                if (_waitingBubble.ID == b.ID && _waitingBubble.ID != 60 && _waitingBubble.ID != 62 && _waitingBubble.ID != 64)
+                if (_waitingBubble.ID == b.ID || _waitingBubble.ID == 60 || _waitingBubble.ID == 62 || _waitingBubble.ID == 64)
                 {
                     isBubbleOnBoard = true;
                     break;
@@ -893,7 +893,7 @@ public class GameplayController : MonoBehaviour
             if (!isBubbleOnBoard && _loadedBubble.ID != 60 && _loadedBubble.ID != 62 && _loadedBubble.ID != 64 && !GameEnded)
             {
                 _loadedBubble.SetBubbleColor(_board.GetRandomColor(),false,0);
-                StartCoroutine(UpdateLightBubble());
+                StartCoroutine("UpdateLightBubble");
             }
         }
 
@@ -1443,7 +1443,7 @@ public class GameplayController : MonoBehaviour
         }
 
 
-        StopCoroutine(UpdateLightBubble());
+        StopCoroutine("UpdateLightBubble");
         GameSceneController.instance.LightBubble.SetActive(false);
         Bubble t = _waitingBubble;
         // References are swapped first, so shots and colour updates see the new loaded bubble at
@@ -1460,7 +1460,7 @@ public class GameplayController : MonoBehaviour
         _loadedBubble.transform.localScale = new Vector3(0.68f, 0.68f, 1f);
         _loadedBubble.moveTo(LoadedPosition.position, 0.25f, new Vector3(0f, 0f, 0f));//move
         SoundController.sound.Exchange();
-        StartCoroutine(UpdateLightBubble());
+        StartCoroutine("UpdateLightBubble");
         _shootArrow.UpdateDotColor(_loadedBubble.ID);
         yield return new WaitForSeconds(0.15f);
         swappingBubble = false;
@@ -2205,11 +2205,12 @@ public class GameplayController : MonoBehaviour
                                 for (int i = 0; i < 6; i++)
                                 {
                                     // Removes up to six random bubbles. It takes only bubbles
-                                    // within 3 rows of the lowest row and never ID 50. A board of
-                                    // six or fewer bubbles is cleared through the else branch
-                                    // instead.
+                                    // within 3 rows of the lowest row and never ID 50, and stops
+                                    // when none such is left. A board of six or fewer bubbles is
+                                    // cleared through the else branch instead.
                                     if (_board.getBubbleList().Count > 6)
                                     {
+                                        if (!_board.getBubbleList().Exists(c => Mathf.Abs(c._positionY - _board.LowestBubbleY()) <= 3 && c.ID != 50)) break;
                                         Bubble b = _board.getBubbleList()[UnityEngine.Random.Range(0, _board.getBubbleList().Count)];
 
                                         while (Mathf.Abs(b._positionY - _board.LowestBubbleY()) > 3 || b.ID == 50)
@@ -2331,7 +2332,7 @@ public class GameplayController : MonoBehaviour
                 // The loaded bubble becomes ID 60 only after 1.1 s of lighting effects. Power 0
                 // leads here.
                 _loadedBubble.SetBubbleColor(60,false,0);
-                StartCoroutine(UpdateLightBubble());
+                StartCoroutine("UpdateLightBubble");
                 touchableCol.gameObject.SetActive(true);
                 _canPower = true;
                 break;
@@ -2345,7 +2346,7 @@ public class GameplayController : MonoBehaviour
                 GameSceneController.instance.LightHole.SetActive(true);
                 yield return new WaitForSeconds(0.55f);
                 _loadedBubble.SetBubbleColor(62, false, 0);
-                StartCoroutine(UpdateLightBubble());
+                StartCoroutine("UpdateLightBubble");
                 touchableCol.gameObject.SetActive(true);
                 _canPower = true;
                 break;
@@ -2356,7 +2357,7 @@ public class GameplayController : MonoBehaviour
                 yield return new WaitForSeconds(0.55f);
                 // The skill version sets ID 64. Unlike cases 0 and 3 it does not touch _canPower.
                 _loadedBubble.SetBubbleColor(64, false, 0);
-                StartCoroutine(UpdateLightBubble());
+                StartCoroutine("UpdateLightBubble");
                 touchableCol.gameObject.SetActive(true);
                 break;
         }

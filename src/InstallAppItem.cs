@@ -50,14 +50,14 @@ public class InstallAppItem : MonoBehaviour  {
 		yield return www;
 		if (www.error == null)
 		{
-			Texture2D texture = new Texture2D(1,1,TextureFormat.ATC_RGB4,false);
+			Texture2D texture = new Texture2D(1,1,TextureFormat.RGBA32,false);
 			texture.LoadImage(www.bytes);
 			yield return new WaitForSeconds(0.5f);
 			icon.sprite = Sprite.Create (texture,new Rect(0, 0, texture.width, texture.height),new Vector2(0.5f,0.5f));
 			VGLib.vgLib.IconInstallAppList[iteminfo.id] = icon.sprite;
 			Destroy (Loading);
-			www.Dispose();
 		}
+		www.Dispose();
 	}
 	public void InstallNow()
 	{

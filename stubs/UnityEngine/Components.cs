@@ -56,7 +56,7 @@ namespace UnityEngine
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture.name };
 	}
 
-	public enum TextureFormat { ATC_RGB4 }
+	public enum TextureFormat { RGBA32 }
 
 	public class Texture2D : Object
 	{

@@ -206,6 +206,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal IEnumerator root;
+		internal string methodName;
 		internal bool done, atEndOfFrame;
 		internal int resumeFrame;
 		internal double resumeTime;
@@ -230,11 +231,18 @@ namespace UnityEngine
 			return co;
 		}
 
+		/// <summary>Starts this behaviour's coroutine method of that name (no arguments).</summary>
+		public Coroutine StartCoroutine(string methodName)
+		{
+			var co = StartCoroutine((IEnumerator)Runtime.FindMethod(GetType(), methodName).Invoke(this, null));
+			if (co != null) co.methodName = methodName;
+			return co;
+		}
+
 		public void StopCoroutine(IEnumerator routine) => Runtime.StopCoroutines(c => c.owner == this && c.root == routine);
 		public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutines(c => c == routine);
-		/// <summary>Stops the coroutines started by this name; none are here, as StartCoroutine takes
-		/// only iterators, so this stops nothing, as in Unity for iterator-started ones.</summary>
-		public void StopCoroutine(string methodName) { }
+		/// <summary>Stops the coroutines started by this name; as in Unity, not those started from an iterator.</summary>
+		public void StopCoroutine(string methodName) => Runtime.StopCoroutines(c => c.owner == this && c.methodName == methodName);
 		public void StopAllCoroutines() => Runtime.StopCoroutines(c => c.owner == this);
 
 		public void Invoke(string methodName, float time) => Runtime.invokes.Add((this, methodName, Runtime.time + time));

@@ -38,6 +38,7 @@ public abstract class Play
 	protected static GameSceneController Scene => GameSceneController.instance;
 	protected static List<Bubble> Board => Game._board.getBubbleList();
 	protected static Bubble Loaded => (Bubble)typeof(GameplayController).GetField("_loadedBubble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+	protected static Bubble Waiting => (Bubble)typeof(GameplayController).GetField("_waitingBubble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
 
 	/// <summary>Runs the endless or classic intro until the first bubble is loaded and play is open.</summary>
 	protected static void PlayOpen()

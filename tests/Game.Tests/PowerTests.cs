@@ -18,6 +18,13 @@ public class PowerTests : Play
 		Assert.Equal(60, Loaded.ID);
 		Assert.Equal(0, PlayerPrefs.GetInt("NumberRainbow"));
 		Assert.True(Shown("RainbowPlus"));
+		// Swapped back to waiting while a shot clears bubbles, the rainbow is kept, not rerolled.
+		Do("tap -1.3 -3.6", "wait 0.5");
+		Carve(b => true, b => b._positionY == 0 ? Loaded.ID : Loaded.ID % 6 + 1);
+		ShootAt(Cell(4, 0).transform.position);
+		Do("wait 0.1", "tap -1.3 -3.6", "wait 2.5");
+		Assert.True(Heard("break"));
+		Assert.Equal(60, Waiting.ID);
 		Do("click Bomb", "wait 1.3");
 		Assert.Equal(62, Loaded.ID);
 		Assert.Equal(0, SupportBubbleController.supportButton.NumberBomb);
@@ -97,6 +104,14 @@ public class PowerTests : Play
 		GameManager.currentInstance.Skill = 1;
 		Do("click Skill", "wait 1.5");
 		Assert.Equal(64, Loaded.ID);
+		// With only animals in the low rows skill 0 takes none, and the game goes on.
+		Carve(b => true, b => b._positionY <= 3 ? 50 : 1);
+		int animals = Board.Count(b => b.ID == 50);
+		Game.imaSkillOn.fillAmount = 1;
+		GameManager.currentInstance.Skill = 0;
+		Assert.True(System.Threading.Tasks.Task.Run(() => Do("click Skill")).Wait(10000));
+		Do("wait 2");
+		Assert.Equal(animals, Board.Count(b => b.ID == 50));
 	}
 
 	[Fact]
