@@ -109,7 +109,9 @@ public class PowerTests : Play
 		int animals = Board.Count(b => b.ID == 50);
 		Game.imaSkillOn.fillAmount = 1;
 		GameManager.currentInstance.Skill = 0;
-		Assert.True(System.Threading.Tasks.Task.Run(() => Do("click Skill")).Wait(10000));
+		var skill = new System.Threading.Thread(() => Do("click Skill")) { IsBackground = true };
+		skill.Start();
+		Assert.True(skill.Join(10000));
 		Do("wait 2");
 		Assert.Equal(animals, Board.Count(b => b.ID == 50));
 	}
