@@ -272,7 +272,7 @@ public class BubbleBoardEndless : IBubbleBoard
 				break;
 			}
 			// A shot more than one radius below the lowest bubble cannot touch anything yet.
-			if (currentRoot.transform.position.y < this.lowestBubblePos - (float)Bubble.BUBBLE_RADIUS)
+			if (currentRoot.transform.position.y < this.lowestBubblePos - Bubble.BUBBLE_RADIUS)
 			{
 				continue;
 			}
@@ -300,8 +300,8 @@ public class BubbleBoardEndless : IBubbleBoard
         // Snap to the grid. The row is round(localY / pitch) with pitch = BUBBLE_RADIUS + reduceY,
         // and offset rows subtract half a radius before dividing for the column. ToEven sends
         // exact halves to the even index, so 2.5 pitches gives row 2 and 3.5 gives row 4.
-        int _positionY = (int)Math.Round((double)(root.transform.localPosition.y / (Bubble.BUBBLE_RADIUS + reduceY)), MidpointRounding.ToEven);
-        int _positionX = (int)Math.Round((double)((root.transform.localPosition.x - (this.CheckLeftDisplacement(_positionY) == false ? Bubble.BUBBLE_RADIUS / 2.0f : 0)) / Bubble.BUBBLE_RADIUS), MidpointRounding.ToEven);
+        int _positionY = (int)Math.Round(root.transform.localPosition.y / (Bubble.BUBBLE_RADIUS + reduceY), MidpointRounding.ToEven);
+        int _positionX = (int)Math.Round((root.transform.localPosition.x - (this.CheckLeftDisplacement(_positionY) == false ? Bubble.BUBBLE_RADIUS / 2.0f : 0)) / Bubble.BUBBLE_RADIUS, MidpointRounding.ToEven);
 
         // While the snapped cell is taken, back the shot up by a tenth of its velocity and snap
         // again. The wall clamps reverse x so the retreat stays inside the field. Cells held only
@@ -310,18 +310,18 @@ public class BubbleBoardEndless : IBubbleBoard
         while ( this.GetBubbleAtGrid(_positionX, _positionY, true) != null)
         {
         	root.transform.position=root.transform.position - velocity;
-            if (root.transform.position.x <= GameplayController.leftWall + (float)(Bubble.BUBBLE_RADIUS / 2f))
+            if (root.transform.position.x <= GameplayController.leftWall + Bubble.BUBBLE_RADIUS / 2f)
             {
         		velocity.x = velocity.x * -1f;
-                root.transform.position = new Vector3(GameplayController.leftWall + (float)(Bubble.BUBBLE_RADIUS / 2f), root.transform.position.y, root.transform.position.z);
+                root.transform.position = new Vector3(GameplayController.leftWall + Bubble.BUBBLE_RADIUS / 2f, root.transform.position.y, root.transform.position.z);
         	}
-            else if (root.transform.position.x >= GameplayController.rightWall - (float)(Bubble.BUBBLE_RADIUS / 2f))
+            else if (root.transform.position.x >= GameplayController.rightWall - Bubble.BUBBLE_RADIUS / 2f)
             {
         		velocity.x = velocity.x * -1f;
-                root.transform.position = new Vector3(GameplayController.rightWall - (float)(Bubble.BUBBLE_RADIUS / 2f), root.transform.position.y, root.transform.position.z);
+                root.transform.position = new Vector3(GameplayController.rightWall - Bubble.BUBBLE_RADIUS / 2f, root.transform.position.y, root.transform.position.z);
             }
-        	_positionY = (int)Math.Round((double)(root.transform.localPosition.y / (Bubble.BUBBLE_RADIUS + reduceY)), MidpointRounding.ToEven);
-        	_positionX = (int)Math.Round((double)((root.transform.localPosition.x - (this.CheckLeftDisplacement(_positionY) == false ? Bubble.BUBBLE_RADIUS / 2.0f : 0)) / Bubble.BUBBLE_RADIUS), MidpointRounding.ToEven);
+        	_positionY = (int)Math.Round(root.transform.localPosition.y / (Bubble.BUBBLE_RADIUS + reduceY), MidpointRounding.ToEven);
+        	_positionX = (int)Math.Round((root.transform.localPosition.x - (this.CheckLeftDisplacement(_positionY) == false ? Bubble.BUBBLE_RADIUS / 2.0f : 0)) / Bubble.BUBBLE_RADIUS, MidpointRounding.ToEven);
         }
 
         float x = 0;
@@ -330,7 +330,7 @@ public class BubbleBoardEndless : IBubbleBoard
         x = _positionX * Bubble.BUBBLE_RADIUS;
         if (this.CheckLeftDisplacement(_positionY) == false)
         {
-        	x = x + (float)(Bubble.BUBBLE_RADIUS / 2f);
+        	x = x + Bubble.BUBBLE_RADIUS / 2f;
         }
         y = _positionY * (Bubble.BUBBLE_RADIUS + reduceY);
         Vector3 newPos = new Vector3(x, y, -0.5f);
@@ -886,7 +886,7 @@ public class BubbleBoardEndless : IBubbleBoard
 
 	protected Bubble CreateBubbleAt(int x, int y, int color, bool run = false, int arg = 0)
 	{
-		GameObject bubbleObject = (GameObject)GameObject.Instantiate(this.BubblePrefabs, this.transform.position, this.BubblePrefabs.transform.rotation);
+		GameObject bubbleObject = GameObject.Instantiate(this.BubblePrefabs, this.transform.position, this.BubblePrefabs.transform.rotation);
 		bubbleObject.transform.SetParent(this.transform.GetChild(0).transform, false);
 
 		float x1 = x * Bubble.BUBBLE_RADIUS + ((this.CheckLeftDisplacement(y) ? 0 : 1) * Bubble.BUBBLE_RADIUS / 2f);
@@ -1067,8 +1067,8 @@ public class BubbleBoardEndless : IBubbleBoard
 
         // onWarningLine means the lowest bubble is within half a radius above the alert line, and
         // dangered means within two radii. dangered is the wider band, so it turns on first.
-        bool onWarningLine = this.lowestBubblePos < this._gameplayController.AlertLine.transform.position.y + (float)(Bubble.BUBBLE_RADIUS / 2f);
-		bool dangered = this.lowestBubblePos < this._gameplayController.AlertLine.transform.position.y + ((float)Bubble.BUBBLE_RADIUS * 2f);
+        bool onWarningLine = this.lowestBubblePos < this._gameplayController.AlertLine.transform.position.y + Bubble.BUBBLE_RADIUS / 2f;
+		bool dangered = this.lowestBubblePos < this._gameplayController.AlertLine.transform.position.y + (Bubble.BUBBLE_RADIUS * 2f);
 		float currentYPos = this.transform.position.y;
 
         // Priority is move-back, then pull-down, then normal sinking, then the warning branch.
@@ -1228,7 +1228,7 @@ public class BubbleBoardEndless : IBubbleBoard
 	{
 		List<Bubble> transBubbles = new List<Bubble>();
 		// Nothing can be hit below the lowest bubble's contact band.
-		if (pos.y < this.lowestBubblePos - ((float)Bubble.BUBBLE_COLLIDE_RADIUS + this.reduceY))
+		if (pos.y < this.lowestBubblePos - (Bubble.BUBBLE_COLLIDE_RADIUS + this.reduceY))
 		{
 
             return false;
@@ -1243,10 +1243,10 @@ public class BubbleBoardEndless : IBubbleBoard
 			Vector3 position = bubble.transform.position;
             // Box test: dy within BUBBLE_COLLIDE_RADIUS + reduceY, and dx within
             // BUBBLE_COLLIDE_RADIUS.
-            if (Mathf.Abs(position.y - pos.y) < (float)Bubble.BUBBLE_COLLIDE_RADIUS + this.reduceY)
+            if (Mathf.Abs(position.y - pos.y) < Bubble.BUBBLE_COLLIDE_RADIUS + this.reduceY)
             {
                 Vector3 position2 = bubble.transform.position;
-                if (!(Mathf.Abs(position2.x - pos.x) < (float)Bubble.BUBBLE_COLLIDE_RADIUS))
+                if (!(Mathf.Abs(position2.x - pos.x) < Bubble.BUBBLE_COLLIDE_RADIUS))
                 {
 
                 }

@@ -205,7 +205,7 @@ public class GameplayController : MonoBehaviour
         if (GlobalData.gameMode == GlobalData.GameMode.CLASSIC_MODE)
         {
             House.SetActive(true);
-            GameObject bubleBoard = (GameObject)GameObject.Instantiate(ModeClassicPrefabs);
+            GameObject bubleBoard = GameObject.Instantiate(ModeClassicPrefabs);
             bubleBoard.transform.SetParent(BoardAttachPoint, false);
             _board = bubleBoard.GetComponent<IBubbleBoard>();
             _board.InitBubbleBoard();
@@ -215,7 +215,7 @@ public class GameplayController : MonoBehaviour
         }
         else if (GlobalData.gameMode == GlobalData.GameMode.ENDLESS_MODE)
         {
-            GameObject bubleBoard = (GameObject)GameObject.Instantiate(ModeEndlessPrefabs);
+            GameObject bubleBoard = GameObject.Instantiate(ModeEndlessPrefabs);
             bubleBoard.transform.SetParent(BoardAttachPoint, false);
             _board = bubleBoard.GetComponent<IBubbleBoard>();
             _board.InitBubbleBoard();
@@ -482,7 +482,7 @@ public class GameplayController : MonoBehaviour
             }
             if (a != -1)
             {
-                _waitingBubble = (Instantiate(BubbleHolderPrefabs, WaitingPosition.position, WaitingPosition.rotation) as GameObject).GetComponent("Bubble") as Bubble;
+                _waitingBubble = Instantiate(BubbleHolderPrefabs, WaitingPosition.position, WaitingPosition.rotation).GetComponent("Bubble") as Bubble;
                 _waitingBubble.MotionDelegate = new Bubble.MotionDetectionDelegate(onBubbleMove);
                 if (firstTime)
                 {
@@ -813,28 +813,28 @@ public class GameplayController : MonoBehaviour
         // and 200 shows nothing.
         if (GameManager.currentInstance.ScoreInOneShoot > 1000)
         {
-            labelScore = (GameObject)Instantiate(BubblePrefabManager._instance.LabelScore[3]);
+            labelScore = Instantiate(BubblePrefabManager._instance.LabelScore[3]);
             labelScore.transform.position = new Vector3(vecCount.x, vecCount.y, -3.5f);
             labelScore.SetActive(true);
             AudioController.Play("wonderfull");
         }
         else if (GameManager.currentInstance.ScoreInOneShoot > 500){
 
-            labelScore = (GameObject)Instantiate(BubblePrefabManager._instance.LabelScore[2]);
+            labelScore = Instantiate(BubblePrefabManager._instance.LabelScore[2]);
             labelScore.transform.position = new Vector3(vecCount.x, vecCount.y, -3.5f);
             labelScore.SetActive(true);
             AudioController.Play("excellent");
         }
         else if (GameManager.currentInstance.ScoreInOneShoot > 280)
         {
-            labelScore = (GameObject)Instantiate(BubblePrefabManager._instance.LabelScore[1]);
+            labelScore = Instantiate(BubblePrefabManager._instance.LabelScore[1]);
             labelScore.transform.position = new Vector3(vecCount.x, vecCount.y, -3.5f);
             labelScore.SetActive(true);
             AudioController.Play("fatastic");
         }
         else if (GameManager.currentInstance.ScoreInOneShoot > 200)
         {
-            labelScore = (GameObject)Instantiate(BubblePrefabManager._instance.LabelScore[0]);
+            labelScore = Instantiate(BubblePrefabManager._instance.LabelScore[0]);
             labelScore.transform.position = new Vector3(vecCount.x, vecCount.y, -3.5f);
             labelScore.SetActive(true);
             AudioController.Play("nice");
