@@ -58,7 +58,7 @@ public class ArrowController : MonoBehaviour
 
 	public void UpdateDotColor(int id)
 	{
-		Sprite look = this.DotColors[id >= 1 && id <= 6 ? (id + BubblePrefabManager._instance.colorWarp) % 6 : 6];
+		Sprite look = this.DotColors[id >= (int)BUBBLE_TYPE.BLUE && id <= (int)BUBBLE_TYPE.GREEN ? (id + BubblePrefabManager._instance.colorWarp) % 6 : 6];
 		foreach (GameObject dot in this.dots)
 		{
 			dot.GetComponent<SpriteRenderer>().sprite = look;

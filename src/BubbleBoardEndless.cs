@@ -212,28 +212,28 @@ public class BubbleBoardEndless : IBubbleBoard
 			{
 				if(UnityEngine.Random.Range(0, ICE_BUBBLE) == 0)
 				{
-					type = 52;
+					type = (int)BUBBLE_TYPE.ICE;
 				}
 				else if(UnityEngine.Random.Range(0, TRANS_BUBBLE) == 0)
 				{
-					type = 49;
+					type = (int)BUBBLE_TYPE.TRANS;
 				}
 				else if(UnityEngine.Random.Range(0, ROCK_BUBBLE) == 0)
 				{
-					type = 51;
+					type = (int)BUBBLE_TYPE.ROCK;
 				}
                 else if (UnityEngine.Random.Range(0, EGG_BUBBLE) == 0)
                 {
-                    type = 53;
+                    type = (int)BUBBLE_TYPE.BREAK;
                 }
                 else if (UnityEngine.Random.Range(0, MAGIC_BUBBLE) == 0)
                 {
                     // Six magic IDs, 54 through 59, are picked evenly.
-                    type = 54 + UnityEngine.Random.Range(0, 6);
+                    type = (int)BUBBLE_TYPE.HA + UnityEngine.Random.Range(0, 6);
                 }
                 else if (UnityEngine.Random.Range(0, ANIMAL_BUBBLE) == 0)
                 {
-                    type = 50;
+                    type = (int)BUBBLE_TYPE.ANIMAL;
                 }
 			}
 			this.CreateBubbleAt (i, this._currentRowCount, type, false, arg);
@@ -905,7 +905,7 @@ public class BubbleBoardEndless : IBubbleBoard
         }
 		bubble._positionX = x;
 		bubble._positionY = y;
-		if (color == 50)
+		if (color == (int)BUBBLE_TYPE.ANIMAL)
 		{
 			bubble.transform.position += new Vector3(0, 0, -3);
 		}
@@ -1080,7 +1080,7 @@ public class BubbleBoardEndless : IBubbleBoard
             if (this.onWarning == true)
             {
                 this.onWarning = false;
-                this.dangerTimer = 4f;
+                this.dangerTimer = DANGER_TIME;
                 this.warningsound = false;
             }
         }
@@ -1107,7 +1107,7 @@ public class BubbleBoardEndless : IBubbleBoard
 			{
 				this.warningsound = false;
 				this.onWarning = false;
-				this.dangerTimer = 4f;
+				this.dangerTimer = DANGER_TIME;
 				Animator ani = this._gameplayController.DragonPosition.GetComponent<Animator>();
 				ani.Play("DogNormal");
 			}

@@ -62,10 +62,10 @@ public class BubblePrefabManager : MonoBehaviour
 						int p = (id + this.colorWarp) % 6;
 						res = this.NormalBubblePrefabs [p];
 						break;
-				case 49:
+				case (int)BUBBLE_TYPE.TRANS:
 						res = this.BubblePrefabs;
 						break;
-				case 50:
+				case (int)BUBBLE_TYPE.ANIMAL:
 						if (GlobalData.gameMode == GlobalData.GameMode.BONUS_MODE && arg == 1) {
 								// Random.Range on ints excludes its upper bound. Bonus mode with
 								// arg 1 picks from indices 3–6, and anything else picks from 0–2,
@@ -75,13 +75,13 @@ public class BubblePrefabManager : MonoBehaviour
 								res = this.DragonBubblePrefabs [Random.Range (0, 3)];
 						}
 						break;
-				case 51:
+				case (int)BUBBLE_TYPE.ROCK:
 						res = this.RockBubblePrefabs;
 						break;
-				case 52:
+				case (int)BUBBLE_TYPE.ICE:
 						res = this.IceBubblePrefabs;
 						break;
-				case 53:
+				case (int)BUBBLE_TYPE.BREAK:
 						res = this.BreakBubblePrefabs;
 						break;
 				case 54:
@@ -95,19 +95,19 @@ public class BubblePrefabManager : MonoBehaviour
 						// indices 0–5.
 						res = this.MagicBubblePrefabs [k];
 						break;
-				case 60:
+				case (int)BUBBLE_TYPE.TRANSPARENT:
 						res = this.RainbowBubblePrefabs;
 						break;
 				case 61:
 						res = this.DirectionBubblePrefabs;
 						break;
-				case 62:
+				case (int)BUBBLE_TYPE.FIRE_BOMB:
 						res = this.BombBubblePrefabs;
 						break;
 				case 63:
 						res = this.PencilBubblePrefabs;
 						break;
-				case 64:
+				case (int)BUBBLE_TYPE.LIGHT_BOMB:
 						res = this.SkillGreenBubblePrefabs;
 						break;		
 				default:

@@ -160,7 +160,7 @@ public class GameSceneController : MonoBehaviour
 		GameplayController.Instance.txtHiScore.text = PlayerPrefs.GetInt ("Money", 0).ToString ("n0");
 		instance.txt_Money.text = "0";
 		// Each endless level's target is the last target plus 40000, e.g. 60000 becomes 100000.
-		GameManager.currentInstance.ScoreTargetEndless = GameManager.currentInstance.ScoreTargetLast + 40000;
+		GameManager.currentInstance.ScoreTargetEndless = GameManager.currentInstance.ScoreTargetLast + GameManager.SCORE_EACH_LEVEL;
 		WinPopup.SetActive (false);
 		LosePopup.SetActive (false);
 		gamePlayController._flyingBubble.Clear ();

@@ -226,7 +226,7 @@ public class GameplayController : MonoBehaviour
             GameManager.currentInstance.CurrentScore = 0;
             GameManager.currentInstance.ScoreInOneShoot = 0;
 
-            GameManager.currentInstance.ScoreTargetEndless = 40000;
+            GameManager.currentInstance.ScoreTargetEndless = GameManager.SCORE_EACH_LEVEL;
             GameManager.currentInstance.ScoreTargetLast = 0;
 
             txtBubble.gameObject.SetActive(false);
@@ -599,15 +599,15 @@ public class GameplayController : MonoBehaviour
             if (_loadedBubble != null)
             {
                 #region
-                if (_loadedBubble.ID == 60)
+                if (_loadedBubble.ID == (int)BUBBLE_TYPE.TRANSPARENT)
                 {
                     color = 6;
                 }
-                else if (_loadedBubble.ID == 62)
+                else if (_loadedBubble.ID == (int)BUBBLE_TYPE.FIRE_BOMB)
                 {
                     color = 7;
                 }
-                else if (_loadedBubble.ID == 64)
+                else if (_loadedBubble.ID == (int)BUBBLE_TYPE.LIGHT_BOMB)
                 {
                     color = 8;
                 }
@@ -862,7 +862,7 @@ public class GameplayController : MonoBehaviour
             {
                 // The waiting bubble is rerolled if its colour no longer appears on the board.
                 // Special bubbles 60, 62 and 64 are kept as they are.
-                if (_waitingBubble.ID == b.ID || _waitingBubble.ID == 60 || _waitingBubble.ID == 62 || _waitingBubble.ID == 64)
+                if (_waitingBubble.ID == b.ID || _waitingBubble.ID == (int)BUBBLE_TYPE.TRANSPARENT || _waitingBubble.ID == (int)BUBBLE_TYPE.FIRE_BOMB || _waitingBubble.ID == (int)BUBBLE_TYPE.LIGHT_BOMB)
                 {
                     isBubbleOnBoard = true;
                     break;
@@ -890,7 +890,7 @@ public class GameplayController : MonoBehaviour
 
             // The same colour check applies to the loaded bubble. It also refreshes the glow, but
             // not after the game has ended.
-            if (!isBubbleOnBoard && _loadedBubble.ID != 60 && _loadedBubble.ID != 62 && _loadedBubble.ID != 64 && !GameEnded)
+            if (!isBubbleOnBoard && _loadedBubble.ID != (int)BUBBLE_TYPE.TRANSPARENT && _loadedBubble.ID != (int)BUBBLE_TYPE.FIRE_BOMB && _loadedBubble.ID != (int)BUBBLE_TYPE.LIGHT_BOMB && !GameEnded)
             {
                 _loadedBubble.SetBubbleColor(_board.GetRandomColor(),false,0);
                 StartCoroutine("UpdateLightBubble");
@@ -1149,7 +1149,7 @@ public class GameplayController : MonoBehaviour
             {
                 // Only IDs 1–6 can be used as the pencil's source colour. pencilBubble must be set
                 // whenever MeetAnyBubble reports a hit.
-                if (pencilBubble.ID >= 1 && pencilBubble.ID <= 6)
+                if (pencilBubble.ID >= (int)BUBBLE_TYPE.BLUE && pencilBubble.ID <= (int)BUBBLE_TYPE.GREEN)
                 {
                     isMeet = true;
                     foreach (Bubble b in _board.getBubbleList())
@@ -1159,9 +1159,9 @@ public class GameplayController : MonoBehaviour
                         // child 5.
                         if (b._positionY == pencilBubble._positionY)
                         {
-                            if ((b.ID >= 1 && b.ID <= 6) || b.ID == 53)
+                            if ((b.ID >= (int)BUBBLE_TYPE.BLUE && b.ID <= (int)BUBBLE_TYPE.GREEN) || b.ID == (int)BUBBLE_TYPE.BREAK)
                             {
-                                if (b.ID == 53)
+                                if (b.ID == (int)BUBBLE_TYPE.BREAK)
                                 {
                                     b.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(true);
                                 }
@@ -1174,11 +1174,11 @@ public class GameplayController : MonoBehaviour
                         }
                         // IDs 49–52 and 54–60 are never touched here, so the highlight children
                         // are only switched for the remaining IDs.
-                        if (b.ID != 50 && b.ID != 49 && b.ID != 51 && b.ID != 52)
+                        if (b.ID != (int)BUBBLE_TYPE.ANIMAL && b.ID != (int)BUBBLE_TYPE.TRANS && b.ID != (int)BUBBLE_TYPE.ROCK && b.ID != (int)BUBBLE_TYPE.ICE)
                         {
-                            if (b.ID < 54 || b.ID > 60)
+                            if (b.ID < (int)BUBBLE_TYPE.HA || b.ID > (int)BUBBLE_TYPE.TRANSPARENT)
                             {
-                                if (b.ID == 53)
+                                if (b.ID == (int)BUBBLE_TYPE.BREAK)
                                 {
                                     b.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(false);
                                 }
@@ -1195,11 +1195,11 @@ public class GameplayController : MonoBehaviour
                 {
                     foreach (Bubble b in _board.getBubbleList())
                     {
-                        if (b.ID != 50 && b.ID != 49 && b.ID != 51 && b.ID != 52)
+                        if (b.ID != (int)BUBBLE_TYPE.ANIMAL && b.ID != (int)BUBBLE_TYPE.TRANS && b.ID != (int)BUBBLE_TYPE.ROCK && b.ID != (int)BUBBLE_TYPE.ICE)
                         {
-                            if (b.ID < 54 || b.ID > 60)
+                            if (b.ID < (int)BUBBLE_TYPE.HA || b.ID > (int)BUBBLE_TYPE.TRANSPARENT)
                             {
-                                if (b.ID == 53)
+                                if (b.ID == (int)BUBBLE_TYPE.BREAK)
                                 {
                                     b.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(false);
                                 }
@@ -1218,11 +1218,11 @@ public class GameplayController : MonoBehaviour
                 pencilBubble = null;
                 foreach (Bubble b in _board.getBubbleList())
                 {
-                    if (b.ID != 50 && b.ID != 49 && b.ID != 51 && b.ID != 52)
+                    if (b.ID != (int)BUBBLE_TYPE.ANIMAL && b.ID != (int)BUBBLE_TYPE.TRANS && b.ID != (int)BUBBLE_TYPE.ROCK && b.ID != (int)BUBBLE_TYPE.ICE)
                     {
-                        if (b.ID < 54 || b.ID > 60)
+                        if (b.ID < (int)BUBBLE_TYPE.HA || b.ID > (int)BUBBLE_TYPE.TRANSPARENT)
                         {
-                            if (b.ID == 53)
+                            if (b.ID == (int)BUBBLE_TYPE.BREAK)
                             {
                                 b.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(false);
                             }
@@ -1277,7 +1277,7 @@ public class GameplayController : MonoBehaviour
         if (_usingPencil)
         {
 
-            if (isMeet && pencilBubble != null && pencilBubble.ID >= 1 && pencilBubble.ID <= 6)
+            if (isMeet && pencilBubble != null && pencilBubble.ID >= (int)BUBBLE_TYPE.BLUE && pencilBubble.ID <= (int)BUBBLE_TYPE.GREEN)
             {
                 AudioController.Play("magic");
                 Debug.Log(pencilBubble.ID);
@@ -1285,7 +1285,7 @@ public class GameplayController : MonoBehaviour
                 {
                     if (b._positionY == pencilBubble._positionY)
                     {
-                        if ((b.ID >= 1 && b.ID <= 6) || b.ID == 53)
+                        if ((b.ID >= (int)BUBBLE_TYPE.BLUE && b.ID <= (int)BUBBLE_TYPE.GREEN) || b.ID == (int)BUBBLE_TYPE.BREAK)
                         {
                             // Recolouring spreads out from the touched bubble along its row at
                             // 0.075 s per column. Example: a bubble 4 columns away changes after
@@ -1347,7 +1347,7 @@ public class GameplayController : MonoBehaviour
                     if (pinkSkillBubble[i] == _board.getBubbleList()[j])
                     {
                         _board.getBubbleList()[j].DisconnectBubbleEach();
-                        if (_board.getBubbleList()[j].ID == 50)
+                        if (_board.getBubbleList()[j].ID == (int)BUBBLE_TYPE.ANIMAL)
                         {
                             if (_board.getBubbleList()[j].transform.GetChild(0).tag == "SGreen" || _board.getBubbleList()[j].transform.GetChild(0).tag == "SPink" || _board.getBubbleList()[j].transform.GetChild(0).tag == "SBlue")
                             {
@@ -2098,7 +2098,7 @@ public class GameplayController : MonoBehaviour
                     SoundController.sound.UseGameItem();
                     // A loaded bubble that already has ID 60, the rainbow bubble set in
                     // LightPower, is not converted again, and no charge is spent.
-                    if (SupportBubbleController.supportButton.NumberRainbow > 0 && _loadedBubble.ID != 60)
+                    if (SupportBubbleController.supportButton.NumberRainbow > 0 && _loadedBubble.ID != (int)BUBBLE_TYPE.TRANSPARENT)
                     {
                         if (Help.HelpGame.ArrowItem.activeSelf)
                         {
@@ -2161,7 +2161,7 @@ public class GameplayController : MonoBehaviour
                     SoundController.sound.UseGameItem();
                     // Likewise, ID 62 is what the bomb power produces, so the power is refused on
                     // a bubble that already has it.
-                    if (SupportBubbleController.supportButton.NumberBomb > 0 && _loadedBubble.ID != 62)
+                    if (SupportBubbleController.supportButton.NumberBomb > 0 && _loadedBubble.ID != (int)BUBBLE_TYPE.FIRE_BOMB)
                     {
                         if (Help.HelpGame.ArrowItem.activeSelf)
                         {
@@ -2210,10 +2210,10 @@ public class GameplayController : MonoBehaviour
                                     // cleared through the else branch instead.
                                     if (_board.getBubbleList().Count > 6)
                                     {
-                                        if (!_board.getBubbleList().Exists(c => Mathf.Abs(c._positionY - _board.LowestBubbleY()) <= 3 && c.ID != 50)) break;
+                                        if (!_board.getBubbleList().Exists(c => Mathf.Abs(c._positionY - _board.LowestBubbleY()) <= 3 && c.ID != (int)BUBBLE_TYPE.ANIMAL)) break;
                                         Bubble b = _board.getBubbleList()[UnityEngine.Random.Range(0, _board.getBubbleList().Count)];
 
-                                        while (Mathf.Abs(b._positionY - _board.LowestBubbleY()) > 3 || b.ID == 50)
+                                        while (Mathf.Abs(b._positionY - _board.LowestBubbleY()) > 3 || b.ID == (int)BUBBLE_TYPE.ANIMAL)
                                         {
                                             b = _board.getBubbleList()[UnityEngine.Random.Range(0, _board.getBubbleList().Count)];
                                         }
@@ -2223,7 +2223,7 @@ public class GameplayController : MonoBehaviour
                                         // An ID 50 bubble whose first child carries one of these
                                         // tags adds one to CurrentDragon when it is knocked off.
                                         // The finger skill in TouchEnded follows the same rule.
-                                        if (b.ID == 50)
+                                        if (b.ID == (int)BUBBLE_TYPE.ANIMAL)
                                         {
                                             if (b.transform.GetChild(0).tag == "SGreen" || b.transform.GetChild(0).tag == "SPink" || b.transform.GetChild(0).tag == "SBlue")
                                             {
@@ -2240,7 +2240,7 @@ public class GameplayController : MonoBehaviour
                                             _board.RemoveBubble(b);
                                             //drop
                                             b.DisconnectBubbleEach();
-                                            if (b.ID == 50)
+                                            if (b.ID == (int)BUBBLE_TYPE.ANIMAL)
                                             {
                                                 if (b.transform.GetChild(0).tag == "SGreen" || b.transform.GetChild(0).tag == "SPink" || b.transform.GetChild(0).tag == "SBlue")
                                                 {
@@ -2331,7 +2331,7 @@ public class GameplayController : MonoBehaviour
                 yield return new WaitForSeconds(0.55f);
                 // The loaded bubble becomes ID 60 only after 1.1 s of lighting effects. Power 0
                 // leads here.
-                _loadedBubble.SetBubbleColor(60,false,0);
+                _loadedBubble.SetBubbleColor((int)BUBBLE_TYPE.TRANSPARENT,false,0);
                 StartCoroutine("UpdateLightBubble");
                 touchableCol.gameObject.SetActive(true);
                 _canPower = true;
@@ -2345,7 +2345,7 @@ public class GameplayController : MonoBehaviour
                 yield return new WaitForSeconds(0.55f);
                 GameSceneController.instance.LightHole.SetActive(true);
                 yield return new WaitForSeconds(0.55f);
-                _loadedBubble.SetBubbleColor(62, false, 0);
+                _loadedBubble.SetBubbleColor((int)BUBBLE_TYPE.FIRE_BOMB, false, 0);
                 StartCoroutine("UpdateLightBubble");
                 touchableCol.gameObject.SetActive(true);
                 _canPower = true;
@@ -2356,7 +2356,7 @@ public class GameplayController : MonoBehaviour
                 GameSceneController.instance.LightHole.SetActive(true);
                 yield return new WaitForSeconds(0.55f);
                 // The skill version sets ID 64. Unlike cases 0 and 3 it does not touch _canPower.
-                _loadedBubble.SetBubbleColor(64, false, 0);
+                _loadedBubble.SetBubbleColor((int)BUBBLE_TYPE.LIGHT_BOMB, false, 0);
                 StartCoroutine("UpdateLightBubble");
                 touchableCol.gameObject.SetActive(true);
                 break;

@@ -204,7 +204,7 @@ public class Help : MonoBehaviour
 				// Bubbles with ID 50 are moved to z -8 while the overlay shows. HideRule2 moves
 				// them back to z -5, so change the two values together.
 				foreach (Bubble b in GameplayController.Instance._board.getBubbleList()) {
-						if (b.ID == 50) {
+						if (b.ID == (int)BUBBLE_TYPE.ANIMAL) {
 								b.transform.position = new Vector3 (b.transform.position.x, b.transform.position.y, -8f);
 						}
 				}
@@ -220,7 +220,7 @@ public class Help : MonoBehaviour
 				this.Trans.SetActive (false);
 
 				foreach (Bubble b in GameplayController.Instance._board.getBubbleList()) {
-						if (b.ID == 50) {
+						if (b.ID == (int)BUBBLE_TYPE.ANIMAL) {
 								b.transform.position = new Vector3 (b.transform.position.x, b.transform.position.y, -5f);
 						}
 				}
