@@ -929,8 +929,6 @@ public class BubbleBoardEndless : IBubbleBoard
 		int y = bubble._positionY;
         int rx, ry;
 
-		Bubble obj = null;
-
 		//4 adjacent bubbles
 		
         rx = x - 1;
@@ -1245,8 +1243,7 @@ public class BubbleBoardEndless : IBubbleBoard
             // BUBBLE_COLLIDE_RADIUS.
             if (Mathf.Abs(position.y - pos.y) < Bubble.BUBBLE_COLLIDE_RADIUS + this.reduceY)
             {
-                Vector3 position2 = bubble.transform.position;
-                if (!(Mathf.Abs(position2.x - pos.x) < Bubble.BUBBLE_COLLIDE_RADIUS))
+                if (!(Mathf.Abs(position.x - pos.x) < Bubble.BUBBLE_COLLIDE_RADIUS))
                 {
 
                 }

@@ -133,8 +133,6 @@ public class GameplayController : MonoBehaviour
     private bool ShowRuled = false;
     private bool ShowRuled2 = false;
 
-    private int dem = 0;
-
     #region pencil
     public Bubble pencilBubble;
     public bool isMeet = false;
@@ -198,9 +196,8 @@ public class GameplayController : MonoBehaviour
         VGLib.vgLib.ShowBanner();
         NumberOfPower();        
 
-        // Created before GameManager.currentInstance is read below. The local itself is not used
-        // again.
-        GameManager gm = new GameManager();
+        // Created before GameManager.currentInstance is read below; the constructor makes it current.
+        new GameManager();
 
         if (GlobalData.gameMode == GlobalData.GameMode.CLASSIC_MODE)
         {
