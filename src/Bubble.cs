@@ -24,10 +24,10 @@ public class Bubble : MonoBehaviour
 	/// bubble's size, so the board's check once a frame cannot miss a bubble.</summary>
 	const int FLY_STEPS = 15;
 
-	/// <summary>Time left in the current run of drops; GameplayController resets dem when it ends.</summary>
+	/// <summary>Time left in the current run of drops; GameplayController resets dropCount when it ends.</summary>
 	public static float delayDrop;
 	/// <summary>How many drops the current run has spaced out so far.</summary>
-	public static int dem;
+	public static int dropCount;
 	static float killBatchTime = -1f;
 
 	/// <summary>Says where a position lies: 0 inside, 1 left, 2 right, 3 top, 4 bottom.</summary>
@@ -189,8 +189,8 @@ public class Bubble : MonoBehaviour
 	/// each fills the skill gauge.</summary>
 	public IEnumerator Drop()
 	{
-		float wait = dem * DROP_SPACING;
-		dem++;
+		float wait = dropCount * DROP_SPACING;
+		dropCount++;
 		delayDrop = wait + DROP_SPACING;
 		GameplayController.Instance.StartCoroutine(this.GetComponent<MovingQueue>().tweenTo(this.transform.position + new Vector3(0f, -DROP_DISTANCE, 0f), DROP_TIME, Vector3.zero));
 		yield return new WaitForSeconds(wait);

@@ -173,18 +173,18 @@ public class BubbleBoardEndless : IBubbleBoard
 	{
         // Collect first, then remove, since removing from _bubbleList while enumerating it would
         // throw. Bubbles already marked to kill are left to the kill path.
-        List<Bubble> killTemp = new List<Bubble>();
+        List<Bubble> toDrop = new List<Bubble>();
         foreach (Bubble b in this._bubbleList)
         {
             if (b.markedToKill == false)
             {
-                killTemp.Add(b);
+                toDrop.Add(b);
             }
         }
 
-        if(killTemp.Count > 0)
+        if(toDrop.Count > 0)
         {
-            foreach (Bubble t in killTemp)
+            foreach (Bubble t in toDrop)
             {
                 this._bubbleList.Remove(t);
                 t.DisconnectBubbleEach(false);
@@ -369,12 +369,12 @@ public class BubbleBoardEndless : IBubbleBoard
             root.ShowingPart.transform.GetChild(4).gameObject.SetActive(true);
         }
 
-		List<Bubble> sameBubble = new List<Bubble>();
+		List<Bubble> neighbors = new List<Bubble>();
 		// times 1 with condition 1 collects the direct neighbours of any colour, one ring only.
-		GetConnectedBubble(root, sameBubble, 1, 1);
+		GetConnectedBubble(root, neighbors, 1, 1);
 
 		bool broken = true;
-		foreach (Bubble bb in sameBubble)
+		foreach (Bubble bb in neighbors)
 		{
 			if(bb == null)
 				continue;
@@ -414,7 +414,7 @@ public class BubbleBoardEndless : IBubbleBoard
 			}
 		}
 
-		sameBubble.Clear();
+		neighbors.Clear();
 		this.needUpdateBoard = true;
 	}
 
@@ -847,25 +847,25 @@ public class BubbleBoardEndless : IBubbleBoard
                     endRowList.Add(b);
                 }
             }
-            List<Bubble> checkContainer = new List<Bubble>();
+            List<Bubble> anchored = new List<Bubble>();
             foreach(Bubble b in endRowList)
             {
-                checkContainer.Add(b);
-                this.GetConnectedBubble(b, checkContainer, -1, 1);
+                anchored.Add(b);
+                this.GetConnectedBubble(b, anchored, -1, 1);
             }
             
-            List<Bubble> destroyList = new List<Bubble>();
+            List<Bubble> unanchored = new List<Bubble>();
             foreach(Bubble b in this._bubbleList)
             {
-                if (checkContainer.Contains(b) == false)
+                if (anchored.Contains(b) == false)
                 {
-                    destroyList.Add(b);
+                    unanchored.Add(b);
                 }
             }
 
-            if(destroyList.Count > 0)
+            if(unanchored.Count > 0)
             {
-                foreach (Bubble b in destroyList)
+                foreach (Bubble b in unanchored)
                 {
                     this._bubbleList.Remove(b);
                     b.DisconnectBubble(false);
@@ -1185,29 +1185,29 @@ public class BubbleBoardEndless : IBubbleBoard
 
 	public override int GetRandomColor()
 	{
-		int num = -1;
+		int color = -1;
 		if (this._bubbleList.Count > 0)
 		{
-			int num2 = 0;
+			int tries = 0;
 			// Samples board bubbles for a colour ID from 1 to 6, with up to 51 tries, falling back
 			// to 1.
-			while ((num <= 0 || num >= 7) && num2 <= 50)
+			while ((color <= 0 || color >= 7) && tries <= 50)
 			{
 				// Range's upper bound is exclusive, so indices run from 0 to Count-1.
 				int index = UnityEngine.Random.Range(0, this._bubbleList.Count);
-                num = this._bubbleList[index].ID;
-				num2++;
+                color = this._bubbleList[index].ID;
+				tries++;
 			}
-			if (num <= 0 || num >= 7)
+			if (color <= 0 || color >= 7)
 			{
-				num = 1;
+				color = 1;
 			}
 		}
 		else
 		{
-			num = 1;
+			color = 1;
 		}
-		return num;
+		return color;
 	}
 
 	/// <summary>
@@ -1233,7 +1233,7 @@ public class BubbleBoardEndless : IBubbleBoard
 
         }
 
-        bool foundTransparent = false;
+        bool metBubble = false;
         foreach (Bubble bubble in this._bubbleList)
 		{
 			if (bubble == null) continue;
@@ -1293,7 +1293,7 @@ public class BubbleBoardEndless : IBubbleBoard
                         }
 						_gameplayController.pencilBubble = bubble;
 
-                        foundTransparent = true;
+                        metBubble = true;
                         break;
 
                     }
@@ -1314,7 +1314,7 @@ public class BubbleBoardEndless : IBubbleBoard
 			this._bubbleList.Remove(bubble);
 		}
 
-		return foundTransparent;
+		return metBubble;
 	}
 
 	public override void RemoveBubble(Bubble b)

@@ -187,21 +187,21 @@ public class CartController : MonoBehaviour {
 	/// or negative, nothing is shown.
 	/// </summary>
 	public IEnumerator IEMinusCoin ( int coins, int start ) {
-		int diem = start;
+		int shown = start;
 		int step = coins / 10;
 		if(step == 0)
 		{
 			step = 1;
 		}
 		int money = start - coins;
-		while(diem > money)
+		while(shown > money)
 		{
-			diem -= step;
-			if(diem < money)
+			shown -= step;
+			if(shown < money)
 			{
-				diem = money;
+				shown = money;
 			}
-			money_txt.text = diem.ToString ("n0");
+			money_txt.text = shown.ToString ("n0");
 			yield return new WaitForSeconds(0.05f);
 		}
 		yield return null;
@@ -401,8 +401,8 @@ public class CartController : MonoBehaviour {
 		} else if (Application.loadedLevel == 3) {
 			GetFreeCoinPopup.SetActive (false);
 			if (GameplayController.Instance.GameEnded) {
-				int _money = PlayerPrefs.GetInt ("Money", 0);
-				if (_money >= 2000 && GlobalData.gameMode == GlobalData.GameMode.ENDLESS_MODE) {
+				int money = PlayerPrefs.GetInt ("Money", 0);
+				if (money >= 2000 && GlobalData.gameMode == GlobalData.GameMode.ENDLESS_MODE) {
 					GameSceneController.instance.PlayOnPopup.SetActive (true);
 					GameSceneController.instance.Outof.sprite = GameSceneController.instance.OutofMoves;
 					GameSceneController.instance.Outof.SetNativeSize ();
@@ -412,7 +412,7 @@ public class CartController : MonoBehaviour {
 					GameSceneController.instance.btn_PlayOnEndless.gameObject.SetActive (true);
 					ShopPanel.SetActive (false);
 				} else {
-					if (_money >= 1800 && GlobalData.gameMode == GlobalData.GameMode.DURATION_MODE) {
+					if (money >= 1800 && GlobalData.gameMode == GlobalData.GameMode.DURATION_MODE) {
 						SupportBubbleController.supportButton.Shop.SetActive (true);
 						ShopPanel.SetActive (false);
 					} else {
@@ -444,10 +444,10 @@ public class CartController : MonoBehaviour {
 	/// </summary>
 	public void AddCoin ( int coin ) {
 
-		int diem = PlayerPrefs.GetInt ("Money", 0);
-		PlayerPrefs.SetInt ("Money", diem + coin);
+		int balance = PlayerPrefs.GetInt ("Money", 0);
+		PlayerPrefs.SetInt ("Money", balance + coin);
 		if (coinCountUp != null) StopCoroutine (coinCountUp);
-		coinCountUp = StartCoroutine (IEIncCoins (coin, diem));
+		coinCountUp = StartCoroutine (IEIncCoins (coin, balance));
 	}
 
 	/// <summary>
@@ -456,25 +456,25 @@ public class CartController : MonoBehaviour {
 	/// </summary>
 	private IEnumerator IEIncCoins ( int coins, int start ) {
 
-		int diem = start;
+		int shown = start;
 		int step = coins / 10;
 		if(step == 0)
 		{
 			step = 1;
 		}
 		int money = start + coins;
-		while(diem < money)
+		while(shown < money)
 		{
-			diem += step;
-			if(diem > money)
+			shown += step;
+			if(shown > money)
 			{
-				diem = money;
+				shown = money;
 			}
-			moneyGetFree.text = diem.ToString ("n0");
+			moneyGetFree.text = shown.ToString ("n0");
 			if (Application.loadedLevel == 3) {
-				GameplayController.Instance.txtHiScore.text = diem.ToString ("n0");
+				GameplayController.Instance.txtHiScore.text = shown.ToString ("n0");
 			} else if (Application.loadedLevel == 2) {
-				CreateButton.createButton.Money.text = diem.ToString ("n0");
+				CreateButton.createButton.Money.text = shown.ToString ("n0");
 			}
 			yield return new WaitForSeconds (0.05f);
 		}

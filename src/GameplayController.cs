@@ -116,7 +116,7 @@ public class GameplayController : MonoBehaviour
     public GameObject AlertLine;
     public GameObject House;
 
-    private int color;
+    private int lightSlot;
 
     public Image imgLoadVid;
 
@@ -142,7 +142,7 @@ public class GameplayController : MonoBehaviour
     public bool showed = false;
 
     private int Score = 0;
-    private int realMain = 0;
+    private int remainShots = 0;
 
     #region Watch video
     public bool isVideo = false;
@@ -371,12 +371,12 @@ public class GameplayController : MonoBehaviour
         _usingFinger = false;
         _movingFinger = false;
 
-        int dem = 0;
+        int flash = 0;
         // Lights the 8 flash lights one per 0.1 s. FlashLight needs at least 8 entries.
-        while (dem < 8)
+        while (flash < 8)
         {
-            GameSceneController.instance.FlashLight[dem].SetActive(true);
-            dem++;
+            GameSceneController.instance.FlashLight[flash].SetActive(true);
+            flash++;
             yield return new WaitForSeconds(0.1f);
         }
 
@@ -598,24 +598,24 @@ public class GameplayController : MonoBehaviour
                 #region
                 if (_loadedBubble.ID == (int)BUBBLE_TYPE.TRANSPARENT)
                 {
-                    color = 6;
+                    lightSlot = 6;
                 }
                 else if (_loadedBubble.ID == (int)BUBBLE_TYPE.FIRE_BOMB)
                 {
-                    color = 7;
+                    lightSlot = 7;
                 }
                 else if (_loadedBubble.ID == (int)BUBBLE_TYPE.LIGHT_BOMB)
                 {
-                    color = 8;
+                    lightSlot = 8;
                 }
                 else
                 {
                     // Specials map to fixed glow slots 6, 7 and 8, and every other ID to a slot
                     // from 0 to 5. Example: ID 3 with colorWarp 4 gives (3 + 4) % 6 = 1.
                     // arrLightBubble needs at least 9 entries.
-                    color = (_loadedBubble.ID + BubblePrefabManager._instance.colorWarp) % 6;//tron mau
+                    lightSlot = (_loadedBubble.ID + BubblePrefabManager._instance.colorWarp) % 6;//tron mau
                 }
-                GameSceneController.instance.LightBubble.GetComponent<SpriteRenderer>().sprite = GameSceneController.instance.arrLightBubble[color];
+                GameSceneController.instance.LightBubble.GetComponent<SpriteRenderer>().sprite = GameSceneController.instance.arrLightBubble[lightSlot];
                 #endregion
             }
         }
@@ -736,7 +736,7 @@ public class GameplayController : MonoBehaviour
             Bubble.delayDrop -= Time.deltaTime;
             if (Bubble.delayDrop < 0)
             {
-                Bubble.dem = 0;
+                Bubble.dropCount = 0;
             }
         }
         #endregion
@@ -1299,9 +1299,9 @@ public class GameplayController : MonoBehaviour
                 // The ammo colours are rechecked 0.1 s after the slowest recolour finishes. Until
                 // then the board still shows the old colours.
                 Invoke("UpdateBulletBubbles", (delayPencil+0.1f));
-                int temp = (pencilBubble.ID + BubblePrefabManager._instance.colorWarp) % 6;//tron mau
-                Debug.Log("temp" + temp);
-                pencil.GetComponent<SpriteRenderer>().sprite = BubblePrefabManager._instance.MagicLight[temp];
+                int magicSlot = (pencilBubble.ID + BubblePrefabManager._instance.colorWarp) % 6;//tron mau
+                Debug.Log("temp" + magicSlot);
+                pencil.GetComponent<SpriteRenderer>().sprite = BubblePrefabManager._instance.MagicLight[magicSlot];
                 pencil.transform.position = pencilBubble.transform.position;
                 Animation ani = pencil.GetComponent<Animation>();
                 ani.Play("PencilBubble");
@@ -1472,13 +1472,13 @@ public class GameplayController : MonoBehaviour
 
         // The shown count includes the loaded and waiting bubbles. CreateBubbleShoot has already
         // taken them off RemainBubbleShoot. Example: 6 remaining plus both slots filled shows 8.
-        realMain = GameManager.currentInstance.RemainBubbleShoot + (_loadedBubble != null ? 1 : 0) + (_waitingBubble != null ? 1 : 0);//add on 12/02/2017
-        txtBubble.text = realMain.ToString();
+        remainShots = GameManager.currentInstance.RemainBubbleShoot + (_loadedBubble != null ? 1 : 0) + (_waitingBubble != null ? 1 : 0);//add on 12/02/2017
+        txtBubble.text = remainShots.ToString();
 
         // The low-ammo warning fires once, at exactly 5. `showed` keeps it from repeating. Play-on
         // clears `showed`, and Lose and Win set it so the warning cannot appear after the level
         // ends.
-        if (realMain == 5 && !showed)
+        if (remainShots == 5 && !showed)
         {
             isWarning = true;
             showed = true;
@@ -1510,14 +1510,14 @@ public class GameplayController : MonoBehaviour
         float newAngle = Mathf.Atan2(targetDirection.y, targetDirection.x) * Mathf.Rad2Deg;
         _shootArrow.transform.rotation = Quaternion.AngleAxis(newAngle, Vector3.forward);
 
-        float range;
+        float angle;
         float diffy;
         float diffx;
         // Converts the aim angle a, measured from +x, into radians measured from straight up. The
         // sin and cos below therefore give the x and y of a unit direction.
-        range = (-newAngle + 90) * Mathf.PI / 180;
-        diffx = Mathf.Sin(range);
-        diffy = Mathf.Cos(range);
+        angle = (-newAngle + 90) * Mathf.PI / 180;
+        diffx = Mathf.Sin(angle);
+        diffy = Mathf.Cos(angle);
         // (cos a, sin a) / _flyingSpeed, because sin(90°−a) = cos a and cos(90°−a) = sin a. So a
         // larger _flyingSpeed gives a shorter step, and it must not be zero. Example: at a = 90°
         // with _flyingSpeed 50 the velocity is (0, 0.02).
@@ -1754,10 +1754,10 @@ public class GameplayController : MonoBehaviour
             // then built the same way as in ShootBubble and scaled by 3500.
             float bubDir = UnityEngine.Random.Range(40f, 130f);//random van toc cac vien bong bay ket thuc game
             _shootArrow.transform.eulerAngles = new Vector3(0, 0, bubDir);
-            float range = (-bubDir + 90) * Mathf.PI / 180;
+            float angle = (-bubDir + 90) * Mathf.PI / 180;
 
-            float diffx = Mathf.Sin(range);
-            float diffy = Mathf.Cos(range);
+            float diffx = Mathf.Sin(angle);
+            float diffy = Mathf.Cos(angle);
             Vector2 velocity = new Vector2(diffx / _flyingSpeed, diffy / _flyingSpeed);
             listShootUp.Add(_loadedBubble);
             StartCoroutine(_loadedBubble.ShootUp(velocity * 3500));
@@ -1927,19 +1927,19 @@ public class GameplayController : MonoBehaviour
         yield return new WaitForSeconds(0.3f);
         GameSceneController.instance.WinPopup.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(true);
 
-        int diem = 0;
+        int counted = 0;
         // The count-up runs in ten equal steps. Example: 70 coins counts by 7 every 0.05 s, about
         // 0.5 s in all, and ends at the starting total plus 70.
         int step = money / 10;
-        while (diem < money)
+        while (counted < money)
         {
 
-            diem += step;
+            counted += step;
             moneyStart += step;
 
-            if (diem > money)
+            if (counted > money)
             {
-                diem = money;
+                counted = money;
             }
             GameSceneController.instance.txt_Money.text = moneyStart.ToString();
             yield return new WaitForSeconds(0.05f);
@@ -1982,17 +1982,17 @@ public class GameplayController : MonoBehaviour
         GameSceneController.instance.WinPopup.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(true);
 
         // The endless reward is a fixed 100 coins, counted up by 10 in ten ticks.
-        int diem = 0;
+        int counted = 0;
         int step = 10;
-        while (diem < 100)
+        while (counted < 100)
         {
 
-            diem += step;
+            counted += step;
             moneyStart += step;
 
-            if (diem > 100)
+            if (counted > 100)
             {
-                diem = 100;
+                counted = 100;
             }
             GameSceneController.instance.txt_Money.text = moneyStart.ToString();
             yield return new WaitForSeconds(0.05f);
