@@ -18,6 +18,7 @@ public abstract class Play
 		GlobalData.VideoCount = GlobalData.LoseCount = GlobalData.RateCount = 0;
 		VGAdsController.isFirstTime = true;
 		CreateButton.StartPointIndex = -1;
+		GameplayController.timeCount = 0;
 		AudioController.SetGlobalVolume(1f);
 		EngineHost.Output = Said.Add;
 		Program.Start(scene, mode, level, 7, null, false);
